@@ -1,0 +1,7 @@
+public class FactionSettings
+{
+	public bool isSet;
+	public FactionRelation[] factionRelation;
+
+
+}

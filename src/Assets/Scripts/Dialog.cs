@@ -1,0 +1,4 @@
+[System.Serializable]
+public class Dialog{
+	public string[] lines;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ShowRoundInLobbyScript : MonoBehaviour {
+
+	// Use this for initialization
+	void Start ()
+	{
+		Instantiate(TournamentHandlerScript.Instance.roundPrefabs[GameHandler.Instance.tournamentProgress]);
+	}
+}
