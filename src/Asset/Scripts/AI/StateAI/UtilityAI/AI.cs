@@ -281,6 +281,23 @@ public class AI
 		return true;
 	}
 	
+	public bool IsFloor(AIBrainCapScript creature, float relativeX)
+	{
+		return IsFloor(creature, relativeX, -1f);
+	}
+	public bool IsWallScalable(AIBrainCapScript creature, float relativeX)
+	{
+		return IsWallScalable(creature, relativeX, 0f, false);
+	}
+	public bool IsWallScalable(AIBrainCapScript creature, float relativeX, bool fullSize)
+	{
+		return IsWallScalable(creature, relativeX, 0f, fullSize);
+	}
+	public bool IsCliffTooHigh(AIBrainCapScript brainCap, float relativeX)
+	{
+		return IsCliffTooHigh(brainCap, relativeX, -1f, false);
+	}
+	
 	public int DistanceToCeiling(AIBrainCapScript brainCap, int relativeX, int relativeY)
 	{
 		int x = (int)(brainCap.tf.position.x + relativeX+0.5f);

@@ -1,0 +1,6 @@
+public enum FactionRelation {
+	hostile,
+	cautious,
+	friendly,
+	cuddly
+}

@@ -1,0 +1,6 @@
+public class AbilityAnimMessage {
+	public string animName;
+	public float duration;
+	public bool dontEndAbilityAtEndAnim;
+	public BaseAbility ability;
+}

@@ -1,0 +1,8 @@
+public enum Aim {
+	straight,
+	hori,
+	vert,
+	front,
+	four,
+	diaDown
+}

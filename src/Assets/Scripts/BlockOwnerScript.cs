@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BlockOwnerScript : MonoBehaviour {
+	public GameObject owner;
+	public int faction;
+}

@@ -1,0 +1,8 @@
+public enum BoneType {
+	HEAD,
+	CHEST,
+	SHOULDER,
+	ARM,
+	HIP,
+	LEG
+}

@@ -1,0 +1,9 @@
+public enum MainDirection {
+	NONE,
+	UP,
+	DOWN,
+	LEFT,
+	RIGHT,
+	FRONT,
+	BACK
+}

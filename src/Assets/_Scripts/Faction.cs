@@ -1,0 +1,4 @@
+public enum Faction {
+	PLAYER = 0,
+	ENEMIES = 2
+}

@@ -1,0 +1,8 @@
+public enum BodyPartState {
+	appear,
+	view,
+	inventory,
+	drop,
+	destroy,
+	blastOff
+}

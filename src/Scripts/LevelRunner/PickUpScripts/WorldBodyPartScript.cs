@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class WorldBodyPartScript : PickUpScript {
+
+	[HideInInspector]
+	public BodyPartScript bpScript;
+}

@@ -1,0 +1,8 @@
+public enum CameraShakes {
+	NONE,
+	SMALL,
+	MEDIUM,
+	BIG,
+	LONGBIG,
+	LONGMEDIUM
+}

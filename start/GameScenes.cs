@@ -1,0 +1,52 @@
+using System;
+using UnityEngine;
+
+// The scene table: what the Unity editor held in each scene of the game, built in code from the real classes.
+public static class GameScenes {
+
+	public static void Register() {
+		GamePrefabs.Build();
+		Host.RegisterScene("StartScreen", BuildStartScreen);
+	}
+
+	// Every scene: the music, the GameHandler prefab (kept from the first scene on) and the main camera.
+	static void BuildCommon() {
+		GameObject music = new GameObject("MusicHandler");
+		MusicHandlerScript musicHandler = music.AddComponent<MusicHandlerScript>();
+		musicHandler.music = Child(music, "music").AddComponent<AudioSource>();
+		musicHandler.ambience = Child(music, "ambience").AddComponent<AudioSource>();
+		musicHandler.fightBeat = Child(music, "fightBeat").AddComponent<AudioSource>();
+
+		UnityEngine.Object.Instantiate(GamePrefabs.gameHandler);
+
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		CameraController controller = cam.AddComponent<CameraController>();
+		controller.state = CameraController.State.TARGETS;
+		controller.defaultDistance = new Vector3(0, 1, -10);
+		controller.flyThrough = new CameraController.FlyThroughSettings();
+		controller.dangerTex = GamePrefabs.Blank("danger", 4, 4);
+		StatusScript status = cam.AddComponent<StatusScript>();
+		for (int i = 0; i < status.numbersTex.Length; i++) {
+			status.numbersTex[i] = GamePrefabs.Blank(i.ToString(), 16, 16);
+		}
+		status.SASlotsHolderTex = GamePrefabs.Blank("SASlotsHolder", 64, 16);
+		status.SASlotSelectorTex = GamePrefabs.Blank("SASlotSelector", 16, 16);
+		status.livesTex = GamePrefabs.Blank("lives", 16, 16);
+		status.damageTex = GamePrefabs.Blank("damage", 16, 16);
+		status.bitsTex = GamePrefabs.Blank("bits", 16, 16);
+		status.pixelOffsets = new StatusScript.PixelOffsets();
+	}
+
+	static GameObject Child(GameObject parent, string name) {
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+
+	static void BuildStartScreen() {
+		BuildCommon();
+		UnityEngine.Object.Instantiate(GamePrefabs.gui.mainMenu);
+	}
+}

@@ -1,0 +1,29 @@
+// Stand-in for the Unity engine: Camera as plain state (nothing is drawn) and Camera.main.
+namespace UnityEngine {
+	public class Camera : Behaviour {
+		public Rect rect = new Rect(0f, 0f, 1f, 1f);
+		public int cullingMask = -1;
+		public float fieldOfView = 60f;
+		public bool orthographic;
+		public float orthographicSize = 5f;
+		public float depth;
+		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
+
+		public float fov {
+			get { return fieldOfView; }
+			set { fieldOfView = value; }
+		}
+
+		public static Camera main {
+			get {
+				Camera first = null;
+				foreach (Camera c in Engine.cameras) {
+					if (c.destroyed || !c.enabled || !c.gameObject.InScene || !c.gameObject.activeInHierarchy) continue;
+					if (c.gameObject.tag == "MainCamera") return c;
+					if (first == null) first = c;
+				}
+				return first;
+			}
+		}
+	}
+}
