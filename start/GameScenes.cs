@@ -7,6 +7,35 @@ public static class GameScenes {
 	public static void Register() {
 		GamePrefabs.Build();
 		Host.RegisterScene("StartScreen", BuildStartScreen);
+		Host.RegisterScene("dedScreen", BuildGameOverScreen);
+		foreach (string name in LevelSceneNames()) {
+			Host.RegisterScene(name, BuildLevel);
+		}
+	}
+
+	// Every level scene name that the scripts load.
+	public static string[] LevelSceneNames() {
+		System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+		names.AddRange(new string[] {"Hub-2", "Hub-1", "Hub-1JS", "SubHubCredits", "Lvl6Fight0", "Lvl6Fight1", "BattleLobby", "TournamentLobby"});
+		for (int i = 0; i <= 7; i++) {
+			names.Add("Hub" + i);
+		}
+		for (int i = 0; i <= 6; i++) {
+			names.Add("Lvl" + i + "Stage0");
+			names.Add("Lvl" + i + "Stage1");
+			names.Add("Lvl" + i + "Stage2");
+			names.Add("Lvl" + i + "Fight");
+		}
+		foreach (int arena in new int[] {1, 9, 16, 22}) {
+			names.Add("battleArena" + arena);
+		}
+		for (int i = 1; i <= 3; i++) {
+			names.Add("battleArenaCustom" + i);
+		}
+		for (int i = 0; i <= 10; i++) {
+			names.Add("tournamentArena" + i);
+		}
+		return names.ToArray();
 	}
 
 	// Every scene: the music, the GameHandler prefab (kept from the first scene on) and the main camera.
@@ -48,5 +77,14 @@ public static class GameScenes {
 	static void BuildStartScreen() {
 		BuildCommon();
 		UnityEngine.Object.Instantiate(GamePrefabs.gui.mainMenu);
+	}
+
+	static void BuildGameOverScreen() {
+		BuildCommon();
+		UnityEngine.Object.Instantiate(GamePrefabs.gui.GameOverMenu);
+	}
+
+	static void BuildLevel() {
+		BuildCommon();
 	}
 }

@@ -109,8 +109,12 @@ namespace UnityEngine {
 		internal static void LogException(Exception e) {
 			string text = e.GetType().Name + ": " + e.Message;
 			if (e.StackTrace != null) {
-				string[] lines = e.StackTrace.Split('\n');
-				for (int i = 0; i < lines.Length && i < 4; i++) text += "\n  " + lines[i].Trim();
+				int count = 0;
+				foreach (string line in e.StackTrace.Split('\n')) {
+					if (count == 4 || line.Contains("System.Reflection.") || line.Contains("UnityEngine.Engine.")) break;
+					text += "\n  " + line.Trim();
+					count++;
+				}
 			}
 			Debug.LogError(text);
 		}
@@ -269,9 +273,8 @@ namespace UnityEngine {
 
 		static void RunPass(Func<Messages, MethodInfo> pick) {
 			foreach (MonoBehaviour b in behaviours.ToArray()) {
-				if (!Runs(b)) continue;
 				MethodInfo m = pick(MessagesOf(b.GetType()));
-				if (m != null) Send(b, m, null);
+				if (m != null && Runs(b)) Send(b, m, null);
 			}
 		}
 
@@ -308,6 +311,10 @@ namespace UnityEngine {
 			if (obj.destroyed) return;
 			GameObject go = obj as GameObject;
 			Component c = obj as Component;
+			if ((c != null && (object)c.gameObject != null && c.gameObject.asset) || (go != null && go.asset)) {
+				Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+				return;
+			}
 			if (go != null) {
 				DestroyTree(go);
 				Transform parent = go.transform.parentTf;

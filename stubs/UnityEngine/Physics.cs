@@ -176,10 +176,6 @@ namespace UnityEngine {
 			return hits.ToArray();
 		}
 
-		static bool Overlap(Vector3 ca, Vector3 ea, Vector3 cb, Vector3 eb) {
-			return Math.Abs(ca.x - cb.x) < ea.x + eb.x && Math.Abs(ca.y - cb.y) < ea.y + eb.y && Math.Abs(ca.z - cb.z) <= ea.z + eb.z;
-		}
-
 		static long Key(Collider a, Collider b) {
 			long x = Math.Min(a.instanceID, b.instanceID);
 			long y = Math.Max(a.instanceID, b.instanceID);
@@ -197,18 +193,28 @@ namespace UnityEngine {
 			List<Contact> enters = new List<Contact>();
 			List<Contact> stays = new List<Contact>();
 			if (anyTrigger) {
-				Vector3[] centers = new Vector3[live.Count];
-				Vector3[] extents = new Vector3[live.Count];
-				bool[] ready = new bool[live.Count];
-				for (int i = 0; i < live.Count; i++) {
-					live[i].GetBox(out centers[i], out extents[i]);
+				int n = live.Count;
+				float[] lo = new float[n * 3];
+				float[] hi = new float[n * 3];
+				bool[] ready = new bool[n];
+				for (int i = 0; i < n; i++) {
+					Vector3 center, extents;
+					live[i].GetBox(out center, out extents);
+					lo[i * 3] = center.x - extents.x;
+					lo[i * 3 + 1] = center.y - extents.y;
+					lo[i * 3 + 2] = center.z - extents.z;
+					hi[i * 3] = center.x + extents.x;
+					hi[i * 3 + 1] = center.y + extents.y;
+					hi[i * 3 + 2] = center.z + extents.z;
 					ready[i] = Engine.Ready(live[i].gameObject);
 				}
-				for (int i = 0; i < live.Count; i++) {
+				for (int i = 0; i < n; i++) {
 					if (!live[i].isTrigger) continue;
-					for (int j = 0; j < live.Count; j++) {
+					int a = i * 3;
+					for (int j = 0; j < n; j++) {
+						int b = j * 3;
+						if (lo[b] >= hi[a] || hi[b] <= lo[a] || lo[b + 1] >= hi[a + 1] || hi[b + 1] <= lo[a + 1] || lo[b + 2] > hi[a + 2] || hi[b + 2] < lo[a + 2]) continue;
 						if (i == j || (j < i && live[j].isTrigger)) continue;
-						if (!Overlap(centers[i], extents[i], centers[j], extents[j])) continue;
 						long key = Key(live[i], live[j]);
 						Contact contact;
 						if (contacts.TryGetValue(key, out contact)) {
