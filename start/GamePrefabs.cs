@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 // The prefabs and resources of the game, built once from the real classes, with blank art.
-public static class GamePrefabs {
+public static partial class GamePrefabs {
 
 	public static GameObject gameHandler;
 	public static GUIDataScript gui;
@@ -72,6 +72,9 @@ public static class GamePrefabs {
 			if ((int)clip >= 2)
 				Prefab(clip.ToString(), gameHandler).AddComponent<AudioSource>();
 		}
+
+		BuildLevel();
+		BuildPlayer();
 	}
 
 	static GameObject Menu<T>() where T : GUILayoutMenuScript {

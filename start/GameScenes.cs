@@ -84,7 +84,19 @@ public static class GameScenes {
 		UnityEngine.Object.Instantiate(GamePrefabs.gui.GameOverMenu);
 	}
 
+	// A level scene: LevelScript reads the level image with the block set and spawns the players.
 	static void BuildLevel() {
 		BuildCommon();
+		GameObject level = new GameObject("Level");
+		LevelScript lvl = level.AddComponent<LevelScript>();
+		lvl.blockDataHolder = GamePrefabs.blockDataHolder.GetComponent<BlockDataHolderScript>();
+		lvl.source = (Texture2D)Resources.Load("Levels/Level");
+		lvl.specialCreatures = new LevelScript.LevelCreaturesSettings[0];
+		lvl.familyData = new FamilyScript[0];
+		string name = Application.loadedLevelName;
+		if (name.StartsWith("battleArenaCustom")) {
+			lvl.custom = true;
+			lvl.customLevelNum = int.Parse(name.Substring("battleArenaCustom".Length)) - 1;
+		}
 	}
 }

@@ -10,6 +10,8 @@ public class GameRun : IDisposable {
 
 	public string prefsFile = Path.Combine(Path.GetTempPath(), "megacosms-test-" + Guid.NewGuid().ToString("N") + ".json");
 
+	public string dataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
+
 	public GameRun() {
 		Start("StartScreen");
 	}
@@ -18,7 +20,7 @@ public class GameRun : IDisposable {
 	public void Start(string scene) {
 		Host.Reset();
 		Host.SetPlayerPrefsFile(prefsFile);
-		Host.SetDataPath(AppContext.BaseDirectory.TrimEnd('/', '\\'));
+		Host.SetDataPath(dataPath);
 		GameScenes.Register();
 		Host.LoadFirstScene(scene);
 		Host.RunFrames(2);

@@ -32,6 +32,13 @@ public class StatusScript:MonoBehaviour{
 		hide = set;
 	}
 
+	void OnGUI(){
+		if(hide) return;
+		for(int i = 0; i<dynArray.Length; i++){
+			ShowCreatureStatus( dynArray[i], i, new Vector2(0.25f*i, 1f), 1f);
+		}
+	}
+
 	public void DrawTex( Rect r, Texture t, Vector2 from, float scale){
 		r.x = r.x*scale + from.x * Screen.width;
 		r.y = r.y*scale + from.y * Screen.height;
