@@ -130,6 +130,16 @@ namespace UnityEngine {
 
 		static Dictionary<long, Contact> contacts = new Dictionary<long, Contact>();
 		static List<Contact> contactOrder = new List<Contact>();
+		static bool[,] ignoredLayers = new bool[32, 32];
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
+			ignoredLayers[layer1, layer2] = ignore;
+			ignoredLayers[layer2, layer1] = ignore;
+		}
+
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2) {
+			return ignoredLayers[layer1, layer2];
+		}
 
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) {
 			return RaycastAll(origin, direction, Mathf.Infinity, DefaultRaycastLayers);
@@ -214,7 +224,7 @@ namespace UnityEngine {
 					for (int j = 0; j < n; j++) {
 						int b = j * 3;
 						if (lo[b] >= hi[a] || hi[b] <= lo[a] || lo[b + 1] >= hi[a + 1] || hi[b + 1] <= lo[a + 1] || lo[b + 2] > hi[a + 2] || hi[b + 2] < lo[a + 2]) continue;
-						if (i == j || (j < i && live[j].isTrigger)) continue;
+						if (i == j || (j < i && live[j].isTrigger) || ignoredLayers[live[i].gameObject.layer, live[j].gameObject.layer]) continue;
 						long key = Key(live[i], live[j]);
 						Contact contact;
 						if (contacts.TryGetValue(key, out contact)) {
@@ -266,6 +276,7 @@ namespace UnityEngine {
 		internal static void Reset() {
 			contacts.Clear();
 			contactOrder.Clear();
+			ignoredLayers = new bool[32, 32];
 		}
 	}
 }
