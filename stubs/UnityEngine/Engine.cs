@@ -32,6 +32,18 @@ namespace UnityEngine {
 		internal static bool guiChanged;
 		static Dictionary<Type, Messages> messageCache = new Dictionary<Type, Messages>();
 
+		// The texts of the text meshes in the scene, in quotes after the GUI: the only part of the picture that is shown.
+		static string WorldText() {
+			string text = "";
+			HashSet<string> shown = new HashSet<string>();
+			foreach (GameObject go in objects) {
+				if (go.destroyed || !go.activeInHierarchy) continue;
+				TextMesh mesh = go.GetComponent<TextMesh>();
+				if (mesh != null && mesh.text != "" && shown.Add(mesh.text)) text += "  \"" + mesh.text + "\"\n";
+			}
+			return text;
+		}
+
 		internal static void AddObject(GameObject go) {
 			objects.Add(go);
 		}
@@ -388,7 +400,7 @@ namespace UnityEngine {
 			Physics.UpdateTriggers();
 			GUI.BeginFrame();
 			RunPass(m => m.onGUI);
-			string text = GUI.EndFrame();
+			string text = GUI.EndFrame() + WorldText();
 			guiChanged = text != guiText;
 			guiText = text;
 			RunEndOfFrame();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: renderers, text meshes, GUI textures and render settings (plain state, nothing is drawn).
+// Stand-in for the Unity engine: renderers, text meshes, GUI textures and render settings (plain state; nothing is drawn, the texts of text meshes are shown after the GUI).
 namespace UnityEngine {
 	public class Renderer : Component {
 		public bool enabled = true;

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+//a door: in a hub it enters the level of the game progress, elsewhere (the tutorial hub, the stage's exit barrel) it leads on; a boss door enters the boss fight of its level
+public class DoorBlockDataScript : BlockDataScript {
+
+	public bool boss;
+	public int level;
+
+	public override BlockDataScript InteractBehavoir(int x, int y, CreatureScript creature) {
+		GameHandler game = GameHandler.Instance;
+		if (boss) {
+			game.StartLevelBoss(level);
+		}
+		else if (game.InMainHub() && game.GetGameProgress() >= 0) {
+			game.StartLevel(game.GetGameProgress());
+		}
+		else {
+			game.LoadNext();
+		}
+		return this;
+	}
+}
