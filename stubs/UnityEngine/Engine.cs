@@ -39,7 +39,8 @@ namespace UnityEngine {
 			foreach (GameObject go in objects) {
 				if (go.destroyed || !go.activeInHierarchy) continue;
 				TextMesh mesh = go.GetComponent<TextMesh>();
-				if (mesh != null && mesh.text != "" && shown.Add(mesh.text)) text += "  \"" + mesh.text + "\"\n";
+				Renderer renderer = go.GetComponent<Renderer>();
+				if (mesh != null && (renderer == null || renderer.enabled) && mesh.text != "" && shown.Add(mesh.text)) text += "  \"" + mesh.text + "\"\n";
 			}
 			return text;
 		}
