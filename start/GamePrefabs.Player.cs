@@ -94,6 +94,7 @@ public static partial class GamePrefabs {
 		PartSpot spot = new PartSpot();
 		spot.type = type;
 		spot.bone = bone;
+		spot.drop = type != BoneType.CHEST;
 		return spot;
 	}
 
@@ -106,6 +107,7 @@ public static partial class GamePrefabs {
 		GameObject segment = Graphic(name + "Segment");
 		segment.transform.parent = go.transform;
 		part.parts = new GameObject[] {segment};
+		PartSegment(part, segment);
 		return go;
 	}
 

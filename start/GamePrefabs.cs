@@ -74,7 +74,9 @@ public static partial class GamePrefabs {
 		}
 
 		BuildLevel();
+		BuildPickUps();
 		BuildPlayer();
+		BuildParts();
 	}
 
 	static GameObject Menu<T>() where T : GUILayoutMenuScript {

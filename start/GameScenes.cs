@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 // The scene table: what the Unity editor held in each scene of the game, built in code from the real classes.
-public static class GameScenes {
+public static partial class GameScenes {
 
 	public static void Register() {
 		GamePrefabs.Build();
@@ -11,6 +11,7 @@ public static class GameScenes {
 		foreach (string name in LevelSceneNames()) {
 			Host.RegisterScene(name, BuildLevel);
 		}
+		Host.RegisterScene("Hub0", BuildHubWithPart);
 	}
 
 	// Every level scene name that the scripts load.

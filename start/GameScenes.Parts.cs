@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+
+public static partial class GameScenes {
+
+	// The first hub: a part drops there for the player to pick up.
+	static void BuildHubWithPart() {
+		BuildLevel();
+		GameObject part = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Parts/BodyParts/boostArm"), new Vector3(7f, 3f, 0f), Quaternion.identity);
+		part.name = "boostArm";
+		BodyPartScript bp = part.GetComponent<BodyPartScript>();
+		bp.SetMaterial((Material)Resources.Load("Parts/PartPalets/enemyPurple"));
+		bp.SetState(BodyPartState.appear);
+	}
+}
