@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static partial class GameScenes {
 
-	// The first hub: a part drops there for the player to pick up.
+	// The hub a new game starts in, and the first hub: a part drops there for the player to pick up.
 	static void BuildHubWithPart() {
 		BuildLevel();
 		GameObject part = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Parts/BodyParts/boostArm"), new Vector3(7f, 3f, 0f), Quaternion.identity);

@@ -11,7 +11,9 @@ public static partial class GameScenes {
 		foreach (string name in LevelSceneNames()) {
 			Host.RegisterScene(name, BuildLevel);
 		}
-		Host.RegisterScene("Hub0", BuildHubWithPart);
+		foreach (string hub in new string[] {"Hub-2", "Hub0"}) {
+			Host.RegisterScene(hub, BuildHubWithPart);
+		}
 	}
 
 	// Every level scene name that the scripts load.
