@@ -14,11 +14,7 @@ public class PartsTests {
 		return part.GetComponent<BodyPartScript>();
 	}
 
-	static InventoryGraphicScript Graphic(CreatureScript creature) {
-		return creature.inventory.transform.Find("InventoryGraphic(Clone)").GetComponent<InventoryGraphicScript>();
-	}
-
-	static void Hold(GameRun game, KeyCode key, int frames) {
+	static void Hold(KeyCode key, int frames) {
 		Host.SetKey(key, true);
 		Host.RunFrames(frames);
 		Host.SetKey(key, false);
@@ -83,7 +79,7 @@ public class PartsTests {
 			Assert.Contains(knocked, creature.inventory.items);
 
 			// the part that dropped in the hub
-			Hold(game, KeyCode.RightArrow, 90);
+			Hold(KeyCode.RightArrow, 90);
 			Assert.Contains(creature.inventory.items, item => item.name == "boostArm");
 		}
 	}
