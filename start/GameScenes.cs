@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 // The scene table: what the Unity editor held in each scene of the game, built in code from the real classes.
-public static class GameScenes {
+public static partial class GameScenes {
 
 	public static void Register() {
 		GamePrefabs.Build();
@@ -10,6 +10,9 @@ public static class GameScenes {
 		Host.RegisterScene("dedScreen", BuildGameOverScreen);
 		foreach (string name in LevelSceneNames()) {
 			Host.RegisterScene(name, BuildLevel);
+		}
+		foreach (string hub in new string[] {"Hub-2", "Hub0"}) {
+			Host.RegisterScene(hub, BuildHubWithPart);
 		}
 	}
 
