@@ -29,7 +29,6 @@ public static class Program {
 				Console.WriteLine("--------------------------------");
 				Console.WriteLine(Host.GUIText);
 			}
-			TextMeshView.PrintIfChanged();
 			frame++;
 			double wait = frame * frameTime - clock.Elapsed.TotalSeconds;
 			if (wait > 0)
