@@ -53,6 +53,7 @@ public static partial class GamePrefabs {
 
 		BlockDataScript empty = Block("empty", new Color32(255, 255, 255, 255));
 		empty.noGraphic = true;
+		empty.unbreakable = true;
 		empty.canSeeThrough = true;
 		empty.canShootThrough = true;
 

@@ -7,8 +7,8 @@ public static partial class GamePrefabs {
 	public static GameObject player;
 
 	// The animations that the motion and ability scripts play, with their lengths; the looping ones last until another plays.
-	static string[] loopingAnims = new string[] {"idle", "run", "sprint", "fall", "fallForward", "fallBack", "fly", "weakIdle", "wallSlide", "wallSit", "twirl", "stunStand", "shield", "flail", "crawl"};
-	static string[] onceAnims = new string[] {"jump", "jumpForward", "jumpBack", "jumpAirForward", "getHit", "activate", "crawlStart", "ultimate"};
+	static string[] loopingAnims = new string[] {"idle", "run", "sprint", "fall", "fallForward", "fallBack", "fly", "weakIdle", "wallSlide", "wallSit", "twirl", "stunStand", "shield", "flail", "crawl", "roll"};
+	static string[] onceAnims = new string[] {"jump", "jumpForward", "jumpBack", "jumpAirForward", "getHit", "activate", "crawlStart", "ultimate", "punch", "punch2", "shoot", "dash", "preRoll", "brakeRoll"};
 
 	static GameObject Bone(string name, GameObject parent) {
 		return Prefab(name, parent);
@@ -27,6 +27,10 @@ public static partial class GamePrefabs {
 
 	// A creature: collider, DynamicObject, a control script, MotionScript, CreatureScript with its nine part spots on the bones of "animHolder/anim".
 	public static GameObject Creature(string name, bool human) {
+		return Creature<CreatureScript>(name, human);
+	}
+
+	public static GameObject Creature<T>(string name, bool human) where T : CreatureScript {
 		GameObject go = Host.NewPrefab(name);
 		go.layer = LayerMask.NameToLayer("Creatures");
 		go.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.6f, 1f);
@@ -37,6 +41,7 @@ public static partial class GamePrefabs {
 		dyn.breakBlocksVelocity = 25;
 		dyn.destroyEffect = Effect("creatureDestroy");
 		dyn.damageMat = blankMat;
+		dyn.isBeingHitBy = new GameObject[0];
 		if (human)
 			go.AddComponent<ControlScript>();
 		else
@@ -56,7 +61,7 @@ public static partial class GamePrefabs {
 		motion.bounceEffect = Effect("bounceEffect");
 		motion.sprintEffect = Effect("sprintEffect");
 		motion.twirlingEffect = Effect("twirlingEffect");
-		CreatureScript creature = go.AddComponent<CreatureScript>();
+		T creature = go.AddComponent<T>();
 		creature.abilitySlots = new BaseAbility[0];
 
 		GameObject holder = Prefab("animHolder", go);
@@ -105,6 +110,7 @@ public static partial class GamePrefabs {
 		part.index = index;
 		GameObject segment = Graphic(name + "Segment");
 		segment.transform.parent = go.transform;
+		HurtBox(segment, part);
 		part.parts = new GameObject[] {segment};
 		return go;
 	}

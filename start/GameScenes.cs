@@ -91,7 +91,7 @@ public static class GameScenes {
 		LevelScript lvl = level.AddComponent<LevelScript>();
 		lvl.blockDataHolder = GamePrefabs.blockDataHolder.GetComponent<BlockDataHolderScript>();
 		lvl.source = (Texture2D)Resources.Load("Levels/Level");
-		lvl.specialCreatures = new LevelScript.LevelCreaturesSettings[0];
+		lvl.specialCreatures = GamePrefabs.levelCreatures;
 		lvl.familyData = new FamilyScript[0];
 		string name = Application.loadedLevelName;
 		if (name.StartsWith("battleArenaCustom")) {

@@ -31,11 +31,20 @@ public class BodyPartScript : MonoBehaviour {
 		transform.parent = creature.partSpots[spot].bone.transform;
 		transform.localPosition = Vector3.zero;
 		transform.localRotation = Quaternion.identity;
+		SetSegmentsOwner(creature.dynamic);
+	}
+
+	void SetSegmentsOwner(DynamicObject owner) {
+		for (int i = 0; i < parts.Length; i++) {
+			if (parts[i].GetComponent<PartSegmentScript>())
+				parts[i].GetComponent<PartSegmentScript>().dynamicObject = owner;
+		}
 	}
 
 	public void Detach(CreatureScript creature, BodyPartState state) {
 		creature.RemoveBodyPart(partSpot);
 		transform.parent = null;
+		SetSegmentsOwner(null);
 		SetState(state);
 	}
 

@@ -266,6 +266,7 @@ namespace UnityEngine {
 		static void RunStarts() {
 			foreach (MonoBehaviour b in behaviours.ToArray()) {
 				if (b.destroyed || b.started || !b.awoken || !b.enabled || !b.gameObject.InScene || !b.gameObject.activeInHierarchy) continue;
+				if (pendingDestroy.Contains(b) || pendingDestroy.Contains(b.gameObject)) continue;
 				b.started = true;
 				Send(b, MessagesOf(b.GetType()).start, null);
 			}
