@@ -5,7 +5,6 @@ using UnityEngine;
 public static partial class GamePrefabs {
 
 	public static GameObject hitEffect;
-	public static GameObject punchHitBox;
 	public static GameObject bit;
 	public static GameObject dummyEnemy;
 	public static LevelScript.LevelCreaturesSettings[] levelCreatures;
@@ -118,9 +117,9 @@ public static partial class GamePrefabs {
 		spark.destroyAfter = true;
 		spark.timer = 0.2f;
 
-		punchHitBox = HitBox<HitBoxScript>("punchHitBox", 0.5f, 5f, 70f, 8f, 0.3f, 0.1f).gameObject;
+		HitBoxScript punch = HitBox<HitBoxScript>("punchHitBox", 0.5f, 5f, 70f, 8f, 0.3f, 0.1f);
 		HitBoxScript hook = HitBox<HitBoxScript>("hookHitBox", 0.6f, 7f, 60f, 11f, 0.35f, 0.12f);
-		BaseAbility punches = AttackString("punches", Atk("punch", punchHitBox.transform, new Vector2(0.7f, 0.1f), 0.08f, 0.2f), Atk("punch2", hook, new Vector2(0.8f, 0.1f), 0.1f, 0f));
+		BaseAbility punches = AttackString("punches", Atk("punch", punch, new Vector2(0.7f, 0.1f), 0.08f, 0.2f), Atk("punch2", hook, new Vector2(0.8f, 0.1f), 0.1f, 0f));
 		BaseAbility shield = Shield();
 		InteractAbilityScript interact = Ability<InteractAbilityScript>("interact", Button.up, "", 0f);
 		interact.cooldown = 0.3f;
