@@ -114,6 +114,7 @@ public static partial class GamePrefabs {
 		ability.ability3DGraphic = Graphic(name + "Emblem");
 		ability.specialAbilityIcon = Blank(name + "Icon", 16, 16);
 		go.GetComponent<BodyPartScript>().ability = ability;
+		Host.RegisterResource("Parts/BodyParts/" + name, go);
 		return go;
 	}
 
@@ -128,7 +129,7 @@ public static partial class GamePrefabs {
 		boost.button = Button.specialAbility;
 		boost.addDamage = 2;
 		boost.description = "Hits harder: +2 damage.";
-		Host.RegisterResource("Parts/BodyParts/boostArm", AbilityPart("boostArm", BoneType.ARM, 9, boost));
+		AbilityPart("boostArm", BoneType.ARM, 9, boost);
 		Host.RegisterResource("Parts/BodyParts/skirtHip", Part("skirtHip", BoneType.HIP, 10));
 		Host.RegisterResource("Parts/BodyParts/springLeg", Part("springLeg", BoneType.LEG, 11));
 

@@ -77,6 +77,7 @@ public static partial class GamePrefabs {
 		BuildPickUps();
 		BuildPlayer();
 		BuildParts();
+		BuildCombat();
 	}
 
 	static GameObject Menu<T>() where T : GUILayoutMenuScript {
