@@ -25,7 +25,7 @@ public static partial class GamePrefabs {
 		handler.partDescriptionDataFile = (TextAsset)Resources.Load("PartDescriptions");
 		handler.dialogDataFile = (TextAsset)Resources.Load("Dialogs");
 		handler.playerMats = new string[] {"playerBlue", "playerRed", "playerGreen", "playerYellow"};
-		handler.updateVersion = "1.2";
+		handler.updateVersion = "12";
 		handler.emailFilter = string.Empty;
 		handler.deathTimeOut = 2f;
 
@@ -75,6 +75,7 @@ public static partial class GamePrefabs {
 
 		BuildLevel();
 		BuildPlayer();
+		BuildVersus();
 	}
 
 	static GameObject Menu<T>() where T : GUILayoutMenuScript {

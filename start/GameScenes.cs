@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 // The scene table: what the Unity editor held in each scene of the game, built in code from the real classes.
-public static class GameScenes {
+public static partial class GameScenes {
 
 	public static void Register() {
 		GamePrefabs.Build();
@@ -11,6 +11,7 @@ public static class GameScenes {
 		foreach (string name in LevelSceneNames()) {
 			Host.RegisterScene(name, BuildLevel);
 		}
+		RegisterVersus();
 	}
 
 	// Every level scene name that the scripts load.
@@ -29,7 +30,7 @@ public static class GameScenes {
 		foreach (int arena in new int[] {1, 9, 16, 22}) {
 			names.Add("battleArena" + arena);
 		}
-		for (int i = 1; i <= 3; i++) {
+		for (int i = 0; i < 3; i++) {
 			names.Add("battleArenaCustom" + i);
 		}
 		for (int i = 0; i <= 10; i++) {
@@ -66,6 +67,7 @@ public static class GameScenes {
 		status.damageTex = GamePrefabs.Blank("damage", 16, 16);
 		status.bitsTex = GamePrefabs.Blank("bits", 16, 16);
 		status.pixelOffsets = new StatusScript.PixelOffsets();
+		BuildCommonVersus(musicHandler, controller);
 	}
 
 	static GameObject Child(GameObject parent, string name) {
@@ -77,6 +79,7 @@ public static class GameScenes {
 	static void BuildStartScreen() {
 		BuildCommon();
 		UnityEngine.Object.Instantiate(GamePrefabs.gui.mainMenu);
+		UnityEngine.Object.Instantiate(GamePrefabs.versionHandler);
 	}
 
 	static void BuildGameOverScreen() {
@@ -96,7 +99,8 @@ public static class GameScenes {
 		string name = Application.loadedLevelName;
 		if (name.StartsWith("battleArenaCustom")) {
 			lvl.custom = true;
-			lvl.customLevelNum = int.Parse(name.Substring("battleArenaCustom".Length)) - 1;
+			lvl.customLevelNum = int.Parse(name.Substring("battleArenaCustom".Length));
 		}
+		BuildLevelVersus(lvl, name);
 	}
 }

@@ -12,11 +12,14 @@ namespace UnityEngine {
 		public float volume = 1f;
 		public bool playOnAwake = true;
 		bool playing;
+		float startedAt;
 
-		public bool isPlaying { get { return playing; } }
+		// A clip that does not loop plays for its length.
+		public bool isPlaying { get { return playing && (loop || clip == null || Time.realtimeSinceStartup - startedAt < clip.length); } }
 
 		public void Play() {
 			playing = true;
+			startedAt = Time.realtimeSinceStartup;
 		}
 
 		public void Stop() {

@@ -1,0 +1,178 @@
+using System;
+using UnityEngine;
+
+// The versus and tournament prefabs: the level select menu, the lobbies' door, the tournament handler with its fighters and rounds, the win ceremony, the rematch menu, and the start screen's version notice.
+public static partial class GamePrefabs {
+
+	public static GameObject levelSelect;
+	public static GameObject rematchMenu;
+	public static GameObject tournamentHandler;
+	public static GameObject winCeremony;
+	public static GameObject versionHandler;
+	public static GameObject splitCam;
+	public static AudioClip musicTrack;
+	public static AudioClip ambienceTrack;
+
+	// A tournament opponent: it respawns, so it fights as a player. The fighter AI prefab takes its place here.
+	static GameObject TournamentFighter(string name) {
+		GameObject go = Creature(name, false);
+		go.GetComponent<DynamicObject>().respawn = true;
+		return go;
+	}
+
+	// A button of the old menu system: its texture names say what it shows, "> " when selected.
+	static MenuScript.MenuButton MenuEntry(string name, MenuScript.ActionType type, string action, MenuScript.MenuType gotoMenu, float x, float y) {
+		MenuScript.MenuButton b = new MenuScript.MenuButton();
+		b.tex = Blank(name, 128, 32);
+		b.texSelected = Blank("> " + name, 128, 32);
+		b.actionType = type;
+		b.action = action;
+		b.gotoMenu = gotoMenu;
+		b.onScreenPos = new Vector2(x, y);
+		return b;
+	}
+
+	static MenuScript.MenuButton MenuToggle(string name, MenuScript.ActionType type, float y) {
+		MenuScript.MenuButton b = MenuEntry(name + " on", type, "on", MenuScript.MenuType.NONE, 0.5f, y);
+		b.actionToggled = "off";
+		b.isToggle = true;
+		b.texToggled = Blank(name + " off", 128, 32);
+		b.texSelectedToggled = Blank("> " + name + " off", 128, 32);
+		return b;
+	}
+
+	static MenuScript.Menu OldMenu(MenuScript.MenuType type, string title, params MenuScript.MenuButton[] buttons) {
+		MenuScript.Menu menu = new MenuScript.Menu();
+		menu.menuType = type;
+		MenuGraphic graphic = new MenuGraphic();
+		graphic.tex = Blank(title, 256, 32);
+		graphic.onScreenPos = new Vector2(0.5f, 0.1f);
+		menu.mg = new MenuGraphic[] {graphic};
+		menu.mb = buttons;
+		return menu;
+	}
+
+	static MenuScript OldMenuObject(string name, params MenuScript.Menu[] menus) {
+		MenuScript script = Host.NewPrefab(name).AddComponent<MenuScript>();
+		script.menu = menus;
+		script.makeSound = true;
+		return script;
+	}
+
+	static TextMesh Text(string name, GameObject parent, string text) {
+		TextMesh mesh = Prefab(name, parent).AddComponent<TextMesh>();
+		mesh.text = text;
+		return mesh;
+	}
+
+	// The level select: a start menu and the arena grid (18 arenas, a row of three, one more), read with the keyboard as MenuScript does.
+	static void BuildLevelSelect() {
+		MenuScript.Menu start = OldMenu(MenuScript.MenuType.MAIN, "level select",
+			MenuEntry("versus", MenuScript.ActionType.NONE, "", MenuScript.MenuType.SELECT_LEVEL_FIGHT, 0.5f, 0.3f),
+			MenuEntry("tournament", MenuScript.ActionType.NONE, "", MenuScript.MenuType.START_TOURNAMENT, 0.5f, 0.36f),
+			MenuEntry("custom 1", MenuScript.ActionType.SET_CUSTOM_LEVEL, "custom0", MenuScript.MenuType.START_BATTLE, 0.5f, 0.42f),
+			MenuEntry("custom 2", MenuScript.ActionType.SET_CUSTOM_LEVEL, "custom1", MenuScript.MenuType.START_BATTLE, 0.5f, 0.48f),
+			MenuEntry("custom 3", MenuScript.ActionType.SET_CUSTOM_LEVEL, "custom2", MenuScript.MenuType.START_BATTLE, 0.5f, 0.54f),
+			MenuEntry("lobby", MenuScript.ActionType.NONE, "", MenuScript.MenuType.START_BATTLE_LOBBY, 0.5f, 0.6f),
+			MenuToggle("sound", MenuScript.ActionType.SET_SOUND, 0.66f),
+			MenuToggle("music", MenuScript.ActionType.SET_MUSIC, 0.72f),
+			MenuEntry("quit", MenuScript.ActionType.GOTO_SCENE, "StartScreen", MenuScript.MenuType.NONE, 0.5f, 0.8f));
+		MenuScript.MenuButton[] arenas = new MenuScript.MenuButton[22];
+		for (int i = 0; i < arenas.Length; i++) {
+			float x = i < 18 ? 0.25f + (i / 6) * 0.25f : i < 21 ? 0.25f + (i - 18) * 0.25f : 0.5f;
+			float y = i < 18 ? 0.25f + (i % 6) * 0.08f : i < 21 ? 0.75f : 0.85f;
+			arenas[i] = MenuEntry("arena " + (i + 1), MenuScript.ActionType.SET_LEVEL_NUMBER, (i + 1).ToString(), MenuScript.MenuType.START_BATTLE, x, y);
+		}
+		MenuScript.Menu select = OldMenu(MenuScript.MenuType.SELECT_LEVEL_FIGHT, "select arena", arenas);
+		select.levelSelect = true;
+		levelSelect = OldMenuObject("LevelSelect", start, select).gameObject;
+	}
+
+	// The lobbies' door: up at it leads to the level select or the next tournament round; a sign shows over it while a player is near.
+	static void BuildLobbyDoor() {
+		GameObject trigger = Host.NewPrefab("LobbyDoorTrigger");
+		BoxCollider box = trigger.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(3f, 3f, 1f);
+		InteractActionTriggerScript action = trigger.AddComponent<InteractActionTriggerScript>();
+		action.actionPrefab = Host.NewPrefab("LobbyDoorSign");
+		action.actionPrefab.AddComponent<TextMesh>().text = "up: enter";
+		action.actionOffset = 1.5f;
+
+		DoorBlockDataScript door = Host.NewPrefab("lobbyDoor").AddComponent<DoorBlockDataScript>();
+		door.color = new Color32(100, 0, 200, 255);
+		door.prefab = Graphic("lobbyDoorGraphic");
+		door.interactsOn = BlockDataScript.InteractsOn.UP;
+		door.interactActionTrigger = trigger;
+		door.unbreakable = true;
+		door.canSeeThrough = true;
+		door.canShootThrough = true;
+		BlockDataHolderScript holder = blockDataHolder.GetComponent<BlockDataHolderScript>();
+		BlockDataScript[] blocks = new BlockDataScript[holder.blockData.Length + 1];
+		holder.blockData.CopyTo(blocks, 0);
+		blocks[blocks.Length - 1] = door;
+		holder.blockData = blocks;
+	}
+
+	// The tournament: eight rounds, eight fighters drawn once each, a round sign for the lobby.
+	static void BuildTournament() {
+		TournamentHandlerScript tournament = Host.NewPrefab("TournamentHandler").AddComponent<TournamentHandlerScript>();
+		tournament.tournamentFighters = new TournamentHandlerScript.TournamentFighter[8];
+		tournament.roundPrefabs = new GameObject[8];
+		for (int i = 0; i < 8; i++) {
+			tournament.tournamentFighters[i] = new TournamentHandlerScript.TournamentFighter();
+			tournament.tournamentFighters[i].prefab = TournamentFighter("fighter" + (i + 1));
+			GameObject round = Host.NewPrefab("Round" + (i + 1));
+			round.AddComponent<TextMesh>().text = "round " + (i + 1);
+			tournament.roundPrefabs[i] = round;
+		}
+		tournamentHandler = tournament.gameObject;
+
+		GameObject complete = Host.NewPrefab("TournamentComplete");
+		LevelCompleteGUIScript gui = complete.AddComponent<LevelCompleteGUIScript>();
+		gui.partName = Text("partName", complete, "");
+		gui.partNameShadow = Text("partNameShadow", complete, "");
+		gui.levelName = Text("levelName", complete, "");
+		gui.levelNameShadow = Text("levelNameShadow", complete, "");
+		gui.levelComplete = Text("levelComplete", complete, "");
+		gui.levelCompleteShadow = Text("levelCompleteShadow", complete, "");
+		gui.partRotator = Prefab("partRotator", complete).transform;
+		gui.emblemHolder = Prefab("emblemHolder", complete).transform;
+		gui.OK = Prefab("OK", complete);
+
+		GameObject reward = Part("tournamentHead", BoneType.HEAD, 1);
+		Host.RegisterResource("Parts/BodyParts/tournamentHead", reward);
+
+		WinCeremonyScript win = Host.NewPrefab("WinCeremony").AddComponent<WinCeremonyScript>();
+		win.camCeremonyPos = new Vector3(29f, 18f, -8f);
+		win.youWinObj = Host.NewPrefab("YouWin");
+		Text("text", win.youWinObj, "you win!");
+		win.tournamentCompletePrefab = complete;
+		win.tournamentRewards = new GameObject[] {reward};
+		win.tournamentRewardMat = blankMat;
+		winCeremony = win.gameObject;
+	}
+
+	static void BuildVersus() {
+		BuildLevelSelect();
+		BuildLobbyDoor();
+		BuildTournament();
+		rematchMenu = Menu<RematchMenuScript>();
+
+		VersionHandlerScript version = Host.NewPrefab("VersionHandler").AddComponent<VersionHandlerScript>();
+		version.currentVersionTexture = Blank("version " + gameHandler.GetComponent<GameHandler>().updateVersion, 64, 16);
+		version.newVersionTexture = Blank("new version", 64, 16);
+		version.newVersionTextureActive = Blank("new version available", 64, 16);
+		version.pixelsFromBottom = 10;
+		versionHandler = version.gameObject;
+
+		splitCam = Host.NewPrefab("SplitCamera");
+		splitCam.AddComponent<Camera>();
+		musicTrack = new AudioClip();
+		musicTrack.name = "music";
+		musicTrack.length = 90f;
+		ambienceTrack = new AudioClip();
+		ambienceTrack.name = "ambience";
+		ambienceTrack.length = 30f;
+	}
+}
