@@ -59,12 +59,6 @@ public static partial class GamePrefabs {
 		return script;
 	}
 
-	static TextMesh Text(string name, GameObject parent, string text) {
-		TextMesh mesh = Prefab(name, parent).AddComponent<TextMesh>();
-		mesh.text = text;
-		return mesh;
-	}
-
 	// The level select: a start menu and the arena grid (18 arenas, a row of three, one more), read with the keyboard as MenuScript does.
 	static void BuildLevelSelect() {
 		MenuScript.Menu start = OldMenu(MenuScript.MenuType.MAIN, "level select",
@@ -130,25 +124,22 @@ public static partial class GamePrefabs {
 
 		GameObject complete = Host.NewPrefab("TournamentComplete");
 		LevelCompleteGUIScript gui = complete.AddComponent<LevelCompleteGUIScript>();
-		gui.partName = Text("partName", complete, "");
-		gui.partNameShadow = Text("partNameShadow", complete, "");
-		gui.levelName = Text("levelName", complete, "");
-		gui.levelNameShadow = Text("levelNameShadow", complete, "");
-		gui.levelComplete = Text("levelComplete", complete, "");
-		gui.levelCompleteShadow = Text("levelCompleteShadow", complete, "");
+		gui.partName = Text("partName", complete);
+		gui.partNameShadow = Text("partNameShadow", complete);
+		gui.levelName = Text("levelName", complete);
+		gui.levelNameShadow = Text("levelNameShadow", complete);
+		gui.levelComplete = Text("levelComplete", complete);
+		gui.levelCompleteShadow = Text("levelCompleteShadow", complete);
 		gui.partRotator = Prefab("partRotator", complete).transform;
 		gui.emblemHolder = Prefab("emblemHolder", complete).transform;
 		gui.OK = Prefab("OK", complete);
 
-		GameObject reward = Part("tournamentHead", BoneType.HEAD, 1);
-		Host.RegisterResource("Parts/BodyParts/tournamentHead", reward);
-
 		WinCeremonyScript win = Host.NewPrefab("WinCeremony").AddComponent<WinCeremonyScript>();
 		win.camCeremonyPos = new Vector3(29f, 18f, -8f);
 		win.youWinObj = Host.NewPrefab("YouWin");
-		Text("text", win.youWinObj, "you win!");
+		Text("text", win.youWinObj).text = "you win!";
 		win.tournamentCompletePrefab = complete;
-		win.tournamentRewards = new GameObject[] {reward};
+		win.tournamentRewards = new GameObject[] {(GameObject)Resources.Load("Parts/BodyParts/boostArm")};
 		win.tournamentRewardMat = blankMat;
 		winCeremony = win.gameObject;
 	}

@@ -11,6 +11,9 @@ public static partial class GameScenes {
 		foreach (string name in LevelSceneNames()) {
 			Host.RegisterScene(name, BuildLevel);
 		}
+		foreach (string hub in new string[] {"Hub-2", "Hub0"}) {
+			Host.RegisterScene(hub, BuildHubWithPart);
+		}
 		RegisterVersus();
 	}
 

@@ -17,16 +17,6 @@ public class VersusTests {
 		game.Press(KeyCode.Return);
 		Host.RunFrames(200);
 		Assert.Equal("battleArena1", Application.loadedLevelName);
-		GiveInventories();
-	}
-
-	// The inventory that every scene change and a player's last death empty, until the inventory issue gives it to the player prefab.
-	static void GiveInventories() {
-		for (int i = 0; i < GameHandler.Instance.GetAmountPlayers(); i++) {
-			CreatureScript c = GameHandler.Instance.GetPlayer(i).GetComponent<CreatureScript>();
-			if (c.dynamic.human && c.inventory == null)
-				c.inventory = c.gameObject.AddComponent<InventoryAbilityScript>();
-		}
 	}
 
 	static DynamicObject Player(int num) {
@@ -95,7 +85,6 @@ public class VersusTests {
 	static void EnterDoor() {
 		Host.RunFrames(30);
 		Assert.Equal("TournamentLobby", Application.loadedLevelName);
-		GiveInventories();
 		LevelScript.Instance.Interact(10, 2, GameHandler.Instance.GetPlayer(0).GetComponent<CreatureScript>());
 		Host.RunFrames(150);
 		Assert.StartsWith("tournamentArena", Application.loadedLevelName);
@@ -123,7 +112,7 @@ public class VersusTests {
 			WinRound(450);
 			Assert.Equal("TournamentCeremony", Application.loadedLevelName);
 			PartCollection collection = SaveScript.LoadCollection();
-			Assert.True(SaveScript.HasPart("tournamentHead", ref collection));
+			Assert.True(SaveScript.HasPart("boostArm", ref collection));
 		}
 	}
 }
