@@ -52,13 +52,6 @@ public static partial class GamePrefabs {
 		return menu;
 	}
 
-	static MenuScript OldMenuObject(string name, params MenuScript.Menu[] menus) {
-		MenuScript script = Host.NewPrefab(name).AddComponent<MenuScript>();
-		script.menu = menus;
-		script.makeSound = true;
-		return script;
-	}
-
 	// The level select: a start menu and the arena grid (18 arenas, a row of three, one more), read with the keyboard as MenuScript does.
 	static void BuildLevelSelect() {
 		MenuScript.Menu start = OldMenu(MenuScript.MenuType.MAIN, "level select",
@@ -79,7 +72,10 @@ public static partial class GamePrefabs {
 		}
 		MenuScript.Menu select = OldMenu(MenuScript.MenuType.SELECT_LEVEL_FIGHT, "select arena", arenas);
 		select.levelSelect = true;
-		levelSelect = OldMenuObject("LevelSelect", start, select).gameObject;
+		MenuScript menu = Host.NewPrefab("LevelSelect").AddComponent<MenuScript>();
+		menu.menu = new MenuScript.Menu[] {start, select};
+		menu.makeSound = true;
+		levelSelect = menu.gameObject;
 	}
 
 	// The lobbies' door: up at it leads to the level select or the next tournament round; a sign shows over it while a player is near.

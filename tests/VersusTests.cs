@@ -73,8 +73,9 @@ public class VersusTests {
 			StartMatch(game);
 			Player(0).SetDamage(40);
 			Player(1).SetDamage(10);
-			GameHandler.Instance.versusTimer = 0.5f;
-			Host.RunFrames(40);
+			Host.RunFrames(59 * 60);
+			Assert.True(Player(0).GetIsInGame());
+			Host.RunFrames(60);
 			Assert.False(Player(0).GetIsInGame());
 			Assert.True(Player(1).GetIsInGame());
 			Assert.Equal(new int[] {1, 0, 0, 0}, GameHandler.Instance.playerBattleWinPlaces);
@@ -90,6 +91,7 @@ public class VersusTests {
 		Assert.StartsWith("tournamentArena", Application.loadedLevelName);
 	}
 
+	// The opponent, a player since it respawns, loses its last life.
 	static void WinRound(int frames) {
 		Player(1).SetLives(1);
 		Player(1).Die();
