@@ -25,7 +25,7 @@ public static partial class GamePrefabs {
 		handler.partDescriptionDataFile = (TextAsset)Resources.Load("PartDescriptions");
 		handler.dialogDataFile = (TextAsset)Resources.Load("Dialogs");
 		handler.playerMats = new string[] {"playerBlue", "playerRed", "playerGreen", "playerYellow"};
-		handler.updateVersion = "1.2";
+		handler.updateVersion = "12";
 		handler.emailFilter = string.Empty;
 		handler.deathTimeOut = 2f;
 
@@ -78,6 +78,7 @@ public static partial class GamePrefabs {
 		BuildPlayer();
 		BuildParts();
 		BuildCombat();
+		BuildVersus();
 	}
 
 	static GameObject Menu<T>() where T : GUILayoutMenuScript {

@@ -14,6 +14,7 @@ public static partial class GameScenes {
 		foreach (string hub in new string[] {"Hub-2", "Hub0"}) {
 			Host.RegisterScene(hub, BuildHubWithPart);
 		}
+		RegisterVersus();
 	}
 
 	// Every level scene name that the scripts load.
@@ -32,7 +33,7 @@ public static partial class GameScenes {
 		foreach (int arena in new int[] {1, 9, 16, 22}) {
 			names.Add("battleArena" + arena);
 		}
-		for (int i = 1; i <= 3; i++) {
+		for (int i = 0; i < 3; i++) {
 			names.Add("battleArenaCustom" + i);
 		}
 		for (int i = 0; i <= 10; i++) {
@@ -69,6 +70,7 @@ public static partial class GameScenes {
 		status.damageTex = GamePrefabs.Blank("damage", 16, 16);
 		status.bitsTex = GamePrefabs.Blank("bits", 16, 16);
 		status.pixelOffsets = new StatusScript.PixelOffsets();
+		BuildCommonVersus(musicHandler, controller);
 	}
 
 	static GameObject Child(GameObject parent, string name) {
@@ -80,6 +82,7 @@ public static partial class GameScenes {
 	static void BuildStartScreen() {
 		BuildCommon();
 		UnityEngine.Object.Instantiate(GamePrefabs.gui.mainMenu);
+		UnityEngine.Object.Instantiate(GamePrefabs.versionHandler);
 	}
 
 	static void BuildGameOverScreen() {
@@ -99,7 +102,8 @@ public static partial class GameScenes {
 		string name = Application.loadedLevelName;
 		if (name.StartsWith("battleArenaCustom")) {
 			lvl.custom = true;
-			lvl.customLevelNum = int.Parse(name.Substring("battleArenaCustom".Length)) - 1;
+			lvl.customLevelNum = int.Parse(name.Substring("battleArenaCustom".Length));
 		}
+		BuildLevelVersus(lvl, name);
 	}
 }
