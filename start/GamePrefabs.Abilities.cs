@@ -114,12 +114,7 @@ public static partial class GamePrefabs {
 		BlockDataScript wall = Block("wallBlock", new Color32(128, 64, 0, 255));
 		wall.solid = true;
 		wall.toughness = 2;
-		BlockDataHolderScript holder = blockDataHolder.GetComponent<BlockDataHolderScript>();
-		BlockDataScript[] blocks = holder.blockData;
-		Array.Resize(ref blocks, blocks.Length + 2);
-		blocks[blocks.Length - 2] = bomb;
-		blocks[blocks.Length - 1] = wall;
-		holder.blockData = blocks;
+		AddBlocks(bomb, wall);
 
 		bombPlace = SpecialAtk<BlockPlaceAbilityScript>("bombPlace", 3f, "activate", bomb, new Vector2(1.2f, 0f));
 		bombPlace.activateBlock = true;

@@ -47,6 +47,15 @@ public static partial class GamePrefabs {
 		return block;
 	}
 
+	// Blocks added to the block set after the level's own.
+	static void AddBlocks(params BlockDataScript[] added) {
+		BlockDataHolderScript holder = blockDataHolder.GetComponent<BlockDataHolderScript>();
+		BlockDataScript[] blocks = holder.blockData;
+		Array.Resize(ref blocks, blocks.Length + added.Length);
+		added.CopyTo(blocks, blocks.Length - added.Length);
+		holder.blockData = blocks;
+	}
+
 	static void BuildLevel() {
 		blankMat = new Material();
 		blankMat.name = "blank";

@@ -97,11 +97,7 @@ public static partial class GamePrefabs {
 		door.unbreakable = true;
 		door.canSeeThrough = true;
 		door.canShootThrough = true;
-		BlockDataHolderScript holder = blockDataHolder.GetComponent<BlockDataHolderScript>();
-		BlockDataScript[] blocks = new BlockDataScript[holder.blockData.Length + 1];
-		holder.blockData.CopyTo(blocks, 0);
-		blocks[blocks.Length - 1] = door;
-		holder.blockData = blocks;
+		AddBlocks(door);
 	}
 
 	// The tournament: eight rounds, eight fighters drawn once each, a round sign for the lobby.

@@ -79,6 +79,7 @@ public static partial class GamePrefabs {
 		BuildParts();
 		BuildCombat();
 		BuildVersus();
+		BuildAdventure();
 	}
 
 	static GameObject Menu<T>() where T : GUILayoutMenuScript {
