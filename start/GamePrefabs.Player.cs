@@ -26,7 +26,7 @@ public static partial class GamePrefabs {
 	}
 
 	// A creature: collider, DynamicObject, a control script, MotionScript, CreatureScript with its nine part spots on the bones of "animHolder/anim".
-	public static GameObject Creature(string name, bool human) {
+	public static GameObject Creature(string name, bool human, Type creatureType = null) {
 		GameObject go = Host.NewPrefab(name);
 		go.layer = LayerMask.NameToLayer("Creatures");
 		go.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.6f, 1f);
@@ -56,7 +56,7 @@ public static partial class GamePrefabs {
 		motion.bounceEffect = Effect("bounceEffect");
 		motion.sprintEffect = Effect("sprintEffect");
 		motion.twirlingEffect = Effect("twirlingEffect");
-		CreatureScript creature = go.AddComponent<CreatureScript>();
+		CreatureScript creature = (CreatureScript)go.AddComponent(creatureType ?? typeof(CreatureScript));
 		creature.abilitySlots = new BaseAbility[0];
 
 		GameObject holder = Prefab("animHolder", go);

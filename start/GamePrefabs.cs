@@ -75,6 +75,7 @@ public static partial class GamePrefabs {
 
 		BuildLevel();
 		BuildPlayer();
+		BuildEnemies();
 	}
 
 	static GameObject Menu<T>() where T : GUILayoutMenuScript {

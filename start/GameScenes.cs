@@ -98,5 +98,6 @@ public static class GameScenes {
 			lvl.custom = true;
 			lvl.customLevelNum = int.Parse(name.Substring("battleArenaCustom".Length)) - 1;
 		}
+		GamePrefabs.PlaceCreatures(lvl);
 	}
 }

@@ -106,7 +106,9 @@ namespace UnityEngine {
 
 		public Component GetComponent(string type) {
 			foreach (Component c in components) {
-				if (c.GetType().Name == type) return c;
+				for (Type t = c.GetType(); t != null; t = t.BaseType) {
+					if (t.Name == type) return c;
+				}
 			}
 			return null;
 		}

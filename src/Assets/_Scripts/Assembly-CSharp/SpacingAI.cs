@@ -18,7 +18,7 @@ public class SpacingAI : AI
 		{
 			return;
 		}
-		if (brainCap.target == null || (GameHandler.Instance.GetClosestHostile(brainCap.tf.position, 3).position - brainCap.tf.position).magnitude < 4f)
+		if (brainCap.target == null || (GameHandler.Instance.GetClosestHostile(brainCap.tf.position, brainCap.dynamic.GetFaction()).position - brainCap.tf.position).magnitude < 4f)
 		{
 			finished = true;
 			return;

@@ -1,0 +1,127 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class AITests {
+
+	// Puts the player on the ground of the open area, beside the creatures that the level image places.
+	static Transform PlayerAt(float x) {
+		Transform player = GameHandler.Instance.GetPlayer(0).transform;
+		player.position = new Vector3(x, 2.3f, 0);
+		return player;
+	}
+
+	static bool AnyAbilityInUse(AIBrainCapScript brain) {
+		return brain.GetComponent<CreatureScript>().GetAbilityInUse() != null;
+	}
+
+	[Fact]
+	public void AGroundBaddieThatSeesAPlayerGoesTowardItAndAttacks() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(0).GetComponent<AIBrainCapScript>();
+			Assert.Equal(AIBrainCapScript.AIType.GROUND_BADDIE, baddie.aiType);
+			float startX = baddie.transform.position.x;
+			Transform player = PlayerAt(startX - 6);
+			bool attacked = false;
+			for (int i = 0; i < 600 && !attacked; i++) {
+				Host.RunFrame();
+				attacked = AnyAbilityInUse(baddie);
+			}
+			Assert.True(attacked);
+			Assert.Equal(player, baddie.target);
+			Host.RunFrames(300);
+			Assert.True(baddie.transform.position.x < startX - 1);
+		}
+	}
+
+	[Fact]
+	public void AnAirBaddieFliesTowardItsTarget() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(2).GetComponent<AIBrainCapScript>();
+			Assert.Equal(AIBrainCapScript.AIType.AIR_BADDIE, baddie.aiType);
+			Transform player = PlayerAt(baddie.transform.position.x - 8);
+			float distance = Mathf.Abs(player.position.x - baddie.transform.position.x);
+			Host.RunFrames(300);
+			Assert.Equal(player, baddie.target);
+			Assert.True(Mathf.Abs(player.position.x - baddie.transform.position.x) < distance - 2);
+			Assert.True(baddie.transform.position.y > 4);
+		}
+	}
+
+	[Fact]
+	public void TheLobbysFighterAttacksKeepsItsSpacingAndDefends() {
+		using (GameRun game = new GameRun()) {
+			game.Start("BattleLobby");
+			for (int i = 0; i < 30 && GameHandler.Instance.GetAmountPlayers() < 2; i++) {
+				Host.RunFrames(60);
+			}
+			AIBrainCapScript fighter = GameHandler.Instance.GetPlayer(1).GetComponent<AIBrainCapScript>();
+			Transform player = PlayerAt(24);
+			bool attacked = false;
+			bool spacedOut = false;
+			bool defended = false;
+			float spacingFrom = -1;
+			for (int i = 0; i < 3000 && !(attacked && spacedOut && defended); i++) {
+				Host.RunFrames(6);
+				FighterAI ai = (FighterAI)fighter.GetAI();
+				float distance = Mathf.Abs(player.position.x - fighter.transform.position.x);
+				attacked |= ai.state == FighterAI.State.ATTACK && AnyAbilityInUse(fighter);
+				defended |= ai.state == FighterAI.State.DEFENSIVE;
+				if (ai.state != FighterAI.State.SPACING) {
+					spacingFrom = -1;
+				}
+				else if (spacingFrom < 0) {
+					spacingFrom = distance;
+				}
+				else {
+					spacedOut |= distance > spacingFrom + 2;
+				}
+			}
+			Assert.True(attacked);
+			Assert.True(spacedOut);
+			Assert.True(defended);
+		}
+	}
+
+	[Fact]
+	public void TheMiniBossAttacksAndCallsMinions() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Lvl0Fight");
+			AIBrainCapScript boss = GameHandler.Instance.GetCreature(0).GetComponent<AIBrainCapScript>();
+			Assert.Equal(AIBrainCapScript.AIType.MINIBOSS, boss.aiType);
+			PlayerAt(24);
+			bool attacked = false;
+			bool called = false;
+			for (int i = 0; i < 3600 && !(attacked && called); i++) {
+				Host.RunFrame();
+				attacked |= boss.GetAbility(1).isBeingUsed || boss.GetAbility(0).isBeingUsed;
+				called |= boss.GetAbility(2).isBeingUsed;
+			}
+			Assert.True(attacked);
+			Assert.True(called);
+			Host.RunFrames(30);
+			AIBrainCapScript minion = GameHandler.Instance.GetCreature(2).GetComponent<AIBrainCapScript>();
+			Assert.Equal(boss.dynamic.GetFaction(), minion.dynamic.GetFaction());
+			Assert.IsType<GroundBaddieAI>(minion.GetAI());
+		}
+	}
+
+	[Fact]
+	public void ACreatureFarFromEveryCameraSleepsAndWakesWithANewAI() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(0).GetComponent<AIBrainCapScript>();
+			AI before = baddie.GetAI();
+			CameraController.Instance.deactivateAIAtDist = 5;
+			Host.RunFrames(30);
+			Assert.False(baddie.gameObject.activeSelf);
+			CameraController.Instance.deactivateAIAtDist = 40;
+			Host.RunFrames(30);
+			Assert.True(baddie.gameObject.activeSelf);
+			Assert.IsType<GroundBaddieAI>(baddie.GetAI());
+			Assert.NotSame(before, baddie.GetAI());
+		}
+	}
+}
