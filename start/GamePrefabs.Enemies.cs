@@ -1,11 +1,12 @@
 using System;
 using UnityEngine;
 
-// The computer's creatures: the families that the level image places, the fighter, the bosses of the fight scenes.
+// The computer's creatures: the families that the level image places (ground and air baddies, roamers), the fighter, the bosses of the fight scenes.
 public static partial class GamePrefabs {
 
 	public static GameObject groundBaddie;
 	public static GameObject airBaddie;
+	public static GameObject roamer;
 	public static GameObject fighter;
 	public static GameObject miniBoss;
 	public static GameObject finalBoss;
@@ -14,6 +15,7 @@ public static partial class GamePrefabs {
 
 	public static Color32 groundBaddieColor = new Color32(0, 128, 0, 255);
 	public static Color32 airBaddieColor = new Color32(0, 0, 255, 255);
+	public static Color32 roamerColor = new Color32(0, 128, 128, 255);
 	public static Color32 bossColor = new Color32(128, 0, 0, 255);
 
 	// The default part of each BoneType.
@@ -85,7 +87,7 @@ public static partial class GamePrefabs {
 		atk.usageAI = Usage(BaseAbility.AIUsage.Use.ATTACK, reach);
 		AtkStringAbilityScript.Atk hit = new AtkStringAbilityScript.Atk();
 		hit.animName = "attack";
-		hit.pushVelocity = new Vector2(special ? 14f : 8f, 0f);
+		hit.pushVelocity = new Vector2(special ? 6f : 8f, 0f);
 		hit.doVelocityPushAfter = 0.05f;
 		HitBoxCreationSettings box = new HitBoxCreationSettings();
 		box.hitBox = HitBox(name + "Hit", 0.15f);
@@ -200,6 +202,8 @@ public static partial class GamePrefabs {
 		airBaddie.GetComponent<MotionScript>().m.canFly = true;
 		airBaddie.GetComponent<MotionScript>().m.maxAirMoveSpeed = 6f;
 
+		roamer = Enemy("Roamer", AIBrainCapScript.AIType.ROAMING, null, attackAnim, Attack("roamerPunch", false, 2f));
+
 		fighter = Enemy("Fighter", AIBrainCapScript.AIType.FIGHTER, null, attackAnim, Attack("fighterPunch", false, 2f), Attack("fighterDash", true, 6f), Shield());
 		fighter.GetComponent<AIBrainCapScript>().specialAbilityChance = 0.3f;
 		fighter.GetComponent<DynamicObject>().respawn = true;
@@ -222,7 +226,7 @@ public static partial class GamePrefabs {
 		}
 
 		spawnEffect = Effect("spawnEffect");
-		families = new FamilyScript[] {Family("GroundBaddies", groundBaddie, groundBaddieColor), Family("AirBaddies", airBaddie, airBaddieColor)};
+		families = new FamilyScript[] {Family("GroundBaddies", groundBaddie, groundBaddieColor), Family("AirBaddies", airBaddie, airBaddieColor), Family("Roamers", roamer, roamerColor)};
 	}
 
 	// The creatures of a level scene: the families in the hubs and stages, a boss in the fight scenes, endless fighters in the battle lobby.
