@@ -152,7 +152,9 @@ public static partial class GamePrefabs {
 		roll.rollHitBox = rollHit.gameObject;
 		miniBoss = Creature("miniBoss", false);
 		miniBoss.GetComponent<CreatureScript>().bitsAmount = 20;
-		ArmedCreature(miniBoss, 20f, roll, AttackString("bossPunches", Atk("punch", bossPunch, new Vector2(1.2f, 0f), 0.1f, 0f))).aiType = AIBrainCapScript.AIType.MINIBOSS;
+		AtkStringAbilityScript bossPunches = AttackString("bossPunches", Atk("punch", bossPunch, new Vector2(1.2f, 0f), 0.1f, 0f));
+		bossPunches.dirButton = "";
+		ArmedCreature(miniBoss, 20f, roll, bossPunches).aiType = AIBrainCapScript.AIType.MINIBOSS;
 
 		FinalBossCrawlAbilityScript crawl = Special<FinalBossCrawlAbilityScript>("crawl", 40f);
 		crawl.usageAI.aimForTarget = true;

@@ -90,7 +90,7 @@ public static partial class GamePrefabs {
 		action.actionOffset = 1.5f;
 
 		DoorBlockDataScript door = Host.NewPrefab("lobbyDoor").AddComponent<DoorBlockDataScript>();
-		door.color = new Color32(100, 0, 200, 255);
+		door.color = new Color32(0, 0, 255, 255);
 		door.prefab = Graphic("lobbyDoorGraphic");
 		door.interactsOn = BlockDataScript.InteractsOn.UP;
 		door.interactActionTrigger = trigger;

@@ -78,6 +78,7 @@ public static partial class GamePrefabs {
 		BuildPlayer();
 		BuildParts();
 		BuildCombat();
+		BuildEnemies();
 		BuildVersus();
 		BuildAdventure();
 	}

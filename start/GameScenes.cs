@@ -97,13 +97,15 @@ public static partial class GameScenes {
 		LevelScript lvl = level.AddComponent<LevelScript>();
 		lvl.blockDataHolder = GamePrefabs.blockDataHolder.GetComponent<BlockDataHolderScript>();
 		lvl.source = (Texture2D)Resources.Load("Levels/Level");
-		lvl.specialCreatures = GamePrefabs.levelCreatures;
+		lvl.specialCreatures = new LevelScript.LevelCreaturesSettings[0];
 		lvl.familyData = new FamilyScript[0];
 		string name = Application.loadedLevelName;
 		if (name.StartsWith("battleArenaCustom")) {
 			lvl.custom = true;
 			lvl.customLevelNum = int.Parse(name.Substring("battleArenaCustom".Length));
 		}
+		BuildLevelAdventure(lvl, name);
+		GamePrefabs.PlaceCreatures(lvl);
 		BuildLevelVersus(lvl, name);
 	}
 }
