@@ -104,6 +104,19 @@ public class CombatTests {
 	}
 
 	[Fact]
+	public void APlayerWithNoLivesLeftGetsTheGameOverMenu() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			DynamicObject player = Player(5f).GetComponent<DynamicObject>();
+			player.SetLives(1);
+			player.Die();
+			Host.RunFrames(300);
+			Assert.Equal("dedScreen", Application.loadedLevelName);
+			Assert.Contains("you were deleted!", Host.GUIText);
+		}
+	}
+
+	[Fact]
 	public void ADashMovesThePlayerFar() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Hub0");
