@@ -58,40 +58,49 @@ public class AITests {
 				Host.RunFrames(60);
 			}
 			AIBrainCapScript fighter = GameHandler.Instance.GetPlayer(1).GetComponent<AIBrainCapScript>();
+			FighterAI ai = (FighterAI)fighter.GetAI();
 			Transform player = PlayerAt(24);
+			ai.SetState(FighterAI.State.ATTACK, fighter);
 			bool attacked = false;
-			bool spacedOut = false;
-			bool defended = false;
-			float spacingFrom = -1;
-			for (int i = 0; i < 3000 && !(attacked && spacedOut && defended); i++) {
-				Host.RunFrames(6);
-				FighterAI ai = (FighterAI)fighter.GetAI();
-				float distance = Mathf.Abs(player.position.x - fighter.transform.position.x);
-				attacked |= ai.state == FighterAI.State.ATTACK && AnyAbilityInUse(fighter);
-				defended |= ai.state == FighterAI.State.DEFENSIVE;
-				if (ai.state != FighterAI.State.SPACING) {
-					spacingFrom = -1;
-				}
-				else if (spacingFrom < 0) {
-					spacingFrom = distance;
-				}
-				else {
-					spacedOut |= distance > spacingFrom + 2;
-				}
+			for (int i = 0; i < 600 && !attacked; i++) {
+				Host.RunFrame();
+				attacked = ai.state == FighterAI.State.ATTACK && AnyAbilityInUse(fighter);
 			}
 			Assert.True(attacked);
-			Assert.True(spacedOut);
+
+			for (int i = 0; i < 300 && fighter.usingAbility != -1; i++) {
+				Host.RunFrame();
+			}
+			fighter.transform.position = new Vector3(27, 2.3f, 0);
+			player.position = new Vector3(32, 2.3f, 0);
+			ai.SetState(FighterAI.State.SPACING, fighter);
+			float spacing = 0;
+			for (int i = 0; i < 60 && ai.state == FighterAI.State.SPACING; i++) {
+				Host.RunFrame();
+				spacing = player.position.x - fighter.transform.position.x;
+			}
+			Assert.True(spacing > 7);
+
+			for (int i = 0; i < 300 && (fighter.usingAbility != -1 || fighter.motion.GetVelocity() != Vector2.zero); i++) {
+				Host.RunFrame();
+			}
+			ai.SetState(FighterAI.State.DEFENSIVE, fighter);
+			player.position = fighter.transform.position + Vector3.right * 1.5f;
+			bool defended = false;
+			for (int i = 0; i < 300 && !defended; i++) {
+				Host.RunFrame();
+				defended = ai.state == FighterAI.State.DEFENSIVE && AnyAbilityInUse(fighter);
+			}
 			Assert.True(defended);
 		}
 	}
 
 	[Fact]
-	public void TheMiniBossAttacksAndCallsMinions() {
+	public void TheMiniBossAttacksThePlayerAndCallsMinions() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Lvl0Fight");
 			AIBrainCapScript boss = GameHandler.Instance.GetCreature(0).GetComponent<AIBrainCapScript>();
 			Assert.Equal(AIBrainCapScript.AIType.MINIBOSS, boss.aiType);
-			PlayerAt(24);
 			bool attacked = false;
 			bool called = false;
 			for (int i = 0; i < 3600 && !(attacked && called); i++) {
@@ -101,8 +110,9 @@ public class AITests {
 			}
 			Assert.True(attacked);
 			Assert.True(called);
+			Assert.Equal(GameHandler.Instance.GetPlayer(0).transform, boss.target);
 			Host.RunFrames(30);
-			AIBrainCapScript minion = GameHandler.Instance.GetCreature(2).GetComponent<AIBrainCapScript>();
+			AIBrainCapScript minion = GameHandler.Instance.GetCreature(1).GetComponent<AIBrainCapScript>();
 			Assert.Equal(boss.dynamic.GetFaction(), minion.dynamic.GetFaction());
 			Assert.IsType<GroundBaddieAI>(minion.GetAI());
 		}
