@@ -19,6 +19,7 @@ public class GameRun : IDisposable {
 	// A new start of the program: the same PlayerPrefs file, everything else anew.
 	public void Start(string scene) {
 		Host.Reset();
+		UnityEngine.Random.seed = 1;
 		Host.SetPlayerPrefsFile(prefsFile);
 		Host.SetDataPath(dataPath);
 		GameScenes.Register();
