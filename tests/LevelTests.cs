@@ -71,7 +71,7 @@ public class LevelTests {
 			LevelScript lvl = LevelScript.Instance;
 			Assert.Equal(40, lvl.sizeX);
 			Assert.True(lvl.GetSolidBlock(0, 0));
-			Assert.True(lvl.BlockIsPlatform(10, 5));
+			Assert.True(lvl.BlockIsPlatform(10, 3));
 			Assert.False(lvl.GetBlockIsBreakable(14, 3));
 			Assert.True(lvl.GetBlockIsBreakable(16, 2));
 			Assert.True(lvl.GetBlockIsSlippery(22, 1));
