@@ -13,13 +13,6 @@ public static partial class GamePrefabs {
 	public static AudioClip musicTrack;
 	public static AudioClip ambienceTrack;
 
-	// A tournament opponent: it respawns, so it fights as a player. The fighter AI prefab takes its place here.
-	static GameObject TournamentFighter(string name) {
-		GameObject go = Creature(name, false);
-		go.GetComponent<DynamicObject>().respawn = true;
-		return go;
-	}
-
 	// A button of the old menu system: its texture names say what it shows, "> " when selected.
 	static MenuScript.MenuButton MenuEntry(string name, MenuScript.ActionType type, string action, MenuScript.MenuType gotoMenu, float x, float y) {
 		MenuScript.MenuButton b = new MenuScript.MenuButton();
@@ -107,7 +100,7 @@ public static partial class GamePrefabs {
 		tournament.roundPrefabs = new GameObject[8];
 		for (int i = 0; i < 8; i++) {
 			tournament.tournamentFighters[i] = new TournamentHandlerScript.TournamentFighter();
-			tournament.tournamentFighters[i].prefab = TournamentFighter("fighter" + (i + 1));
+			tournament.tournamentFighters[i].prefab = fighter;
 			GameObject round = Host.NewPrefab("Round" + (i + 1));
 			round.AddComponent<TextMesh>().text = "round " + (i + 1);
 			tournament.roundPrefabs[i] = round;
