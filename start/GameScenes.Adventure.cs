@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-// What the adventure's scenes add to a level scene: the intro's story teller, the hubs' boss doors, talker and shop, the stages' closed room, the fights' arena and the level complete.
+// What the adventure's scenes add to a level scene: the intro's story teller, the hubs' boss doors, talker and shop, the stages' closed room and camera trigger, the fights' arena and the level complete.
 public static partial class GameScenes {
 
 	static void BuildLevelAdventure(LevelScript lvl, string name) {
@@ -27,6 +27,12 @@ public static partial class GameScenes {
 			lvl.source = (Texture2D)Resources.Load("Levels/Stage");
 			lvl.specialCreatures = GamePrefabs.levelCreatures;
 			UnityEngine.Object.Instantiate(GamePrefabs.closedRoom, new Vector3(28f, 3f, 0f), Quaternion.identity);
+			GameObject cameraTrigger = new GameObject("CameraTrigger");
+			cameraTrigger.transform.position = new Vector3(8f, 3f, 0f);
+			BoxCollider box = cameraTrigger.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = new Vector3(4f, 4f, 1f);
+			cameraTrigger.AddComponent<CameraTriggerScript>().distanceZ = -8f;
 		}
 		else if (name.Contains("Fight")) {
 			lvl.source = (Texture2D)Resources.Load(name.StartsWith("Lvl6") ? "Levels/Fight6" : "Levels/Fight");
