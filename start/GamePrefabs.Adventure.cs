@@ -10,6 +10,7 @@ public static partial class GamePrefabs {
 	public static GameObject introTeller;
 	public static GameObject colorCapsule;
 	public static GameObject talker;
+	public static GameObject tutorialTalker;
 	public static GameObject shopKeeper;
 	public static GameObject closedRoom;
 	public static Color32[] bossDoorColors = new Color32[7];
@@ -69,6 +70,7 @@ public static partial class GamePrefabs {
 		introTeller = TextBox<IntroStoryTellerScript>("IntroStoryTeller").gameObject;
 
 		Speaker<SpeakAbilityScript>("Talker", out talker);
+		Speaker<SpeakAbilityScript>("TutorialTalker", out tutorialTalker).instaTalk = true;
 		ShopAbilityScript shop = Speaker<ShopAbilityScript>("ShopKeeper", out shopKeeper);
 		shop.introDialog = 1;
 		shop.notEnoughBitsDialog = 2;

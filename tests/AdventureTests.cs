@@ -77,8 +77,8 @@ public class AdventureTests {
 	[Fact]
 	public void TalkingShowsTheDialogsLinesInTurn() {
 		using (GameRun game = new GameRun()) {
-			game.Start("Hub-1");
-			PlayerAt(8f);
+			game.Start("Hub0");
+			PlayerAt(4f);
 			game.Press(KeyCode.X);
 			Host.RunFrames(10);
 			Assert.Contains("\"H", Host.GUIText);
