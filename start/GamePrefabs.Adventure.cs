@@ -49,22 +49,28 @@ public static partial class GamePrefabs {
 		return box;
 	}
 
+	// The level-complete screen: the level's name and text, the reward part turning, and the sign to go on.
+	static GameObject LevelComplete(string name) {
+		GameObject go = Host.NewPrefab(name);
+		LevelCompleteGUIScript complete = go.AddComponent<LevelCompleteGUIScript>();
+		complete.partName = Text("partName", go);
+		complete.partNameShadow = Text("partNameShadow", go);
+		complete.levelName = Text("levelName", go);
+		complete.levelNameShadow = Text("levelNameShadow", go);
+		complete.levelComplete = Text("levelComplete", go);
+		complete.levelCompleteShadow = Text("levelCompleteShadow", go);
+		complete.partRotator = Prefab("partRotator", go).transform;
+		complete.emblemHolder = Prefab("emblemHolder", go).transform;
+		complete.OK = Prefab("OK", go);
+		complete.OK.AddComponent<TextMesh>().text = "attack or jump: continue";
+		return go;
+	}
+
 	static void BuildAdventure() {
 		levelReward = Part("drillArm", BoneType.ARM, 12);
 		Host.RegisterResource("Parts/BodyParts/drillArm", levelReward);
 
-		levelComplete = Host.NewPrefab("LevelComplete");
-		LevelCompleteGUIScript complete = levelComplete.AddComponent<LevelCompleteGUIScript>();
-		complete.partName = Text("partName", levelComplete);
-		complete.partNameShadow = Text("partNameShadow", levelComplete);
-		complete.levelName = Text("levelName", levelComplete);
-		complete.levelNameShadow = Text("levelNameShadow", levelComplete);
-		complete.levelComplete = Text("levelComplete", levelComplete);
-		complete.levelCompleteShadow = Text("levelCompleteShadow", levelComplete);
-		complete.partRotator = Prefab("partRotator", levelComplete).transform;
-		complete.emblemHolder = Prefab("emblemHolder", levelComplete).transform;
-		complete.OK = Prefab("OK", levelComplete);
-		complete.OK.AddComponent<TextMesh>().text = "attack or jump: continue";
+		levelComplete = LevelComplete("LevelComplete");
 
 		textBox = TextBox<TextBoxScript>("TextBox").gameObject;
 		introTeller = TextBox<IntroStoryTellerScript>("IntroStoryTeller").gameObject;
@@ -127,17 +133,10 @@ public static partial class GamePrefabs {
 
 		//the hub's boss doors: door i enters the fight of level i once the level is beaten or its boss met
 		for (int i = 0; i < bossDoorColors.Length; i++) {
-			DoorBlockDataScript bossDoor = Host.NewPrefab("bossDoor" + i).AddComponent<DoorBlockDataScript>();
 			bossDoorColors[i] = new Color32(0, 50, (byte)(100 + i), 255);
-			bossDoor.color = bossDoorColors[i];
-			bossDoor.prefab = Graphic("bossDoorGraphic" + i);
-			bossDoor.interactsOn = BlockDataScript.InteractsOn.UP;
-			bossDoor.unbreakable = true;
-			bossDoor.canSeeThrough = true;
-			bossDoor.canShootThrough = true;
+			DoorBlockDataScript bossDoor = Door("bossDoor" + i, bossDoorColors[i]);
 			bossDoor.boss = true;
 			bossDoor.level = i;
-			AddBlocks(bossDoor);
 		}
 
 		//a colour capsule is a pick-up block: its prefab's name is the key that saves it as collected

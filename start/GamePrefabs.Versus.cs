@@ -82,15 +82,20 @@ public static partial class GamePrefabs {
 		action.actionPrefab.AddComponent<TextMesh>().text = "up: enter";
 		action.actionOffset = 1.5f;
 
-		DoorBlockDataScript door = Host.NewPrefab("lobbyDoor").AddComponent<DoorBlockDataScript>();
-		door.color = new Color32(0, 0, 255, 255);
-		door.prefab = Graphic("lobbyDoorGraphic");
+		Door("lobbyDoor", new Color32(0, 0, 255, 255)).interactActionTrigger = trigger;
+	}
+
+	// A door block: up at it goes through, and it joins the block set.
+	static DoorBlockDataScript Door(string name, Color32 color) {
+		DoorBlockDataScript door = Host.NewPrefab(name).AddComponent<DoorBlockDataScript>();
+		door.color = color;
+		door.prefab = Graphic(name + "Graphic");
 		door.interactsOn = BlockDataScript.InteractsOn.UP;
-		door.interactActionTrigger = trigger;
 		door.unbreakable = true;
 		door.canSeeThrough = true;
 		door.canShootThrough = true;
 		AddBlocks(door);
+		return door;
 	}
 
 	// The tournament: eight rounds, eight fighters drawn once each, a round sign for the lobby.
@@ -107,17 +112,7 @@ public static partial class GamePrefabs {
 		}
 		tournamentHandler = tournament.gameObject;
 
-		GameObject complete = Host.NewPrefab("TournamentComplete");
-		LevelCompleteGUIScript gui = complete.AddComponent<LevelCompleteGUIScript>();
-		gui.partName = Text("partName", complete);
-		gui.partNameShadow = Text("partNameShadow", complete);
-		gui.levelName = Text("levelName", complete);
-		gui.levelNameShadow = Text("levelNameShadow", complete);
-		gui.levelComplete = Text("levelComplete", complete);
-		gui.levelCompleteShadow = Text("levelCompleteShadow", complete);
-		gui.partRotator = Prefab("partRotator", complete).transform;
-		gui.emblemHolder = Prefab("emblemHolder", complete).transform;
-		gui.OK = Prefab("OK", complete);
+		GameObject complete = LevelComplete("TournamentComplete");
 
 		WinCeremonyScript win = Host.NewPrefab("WinCeremony").AddComponent<WinCeremonyScript>();
 		win.camCeremonyPos = new Vector3(29f, 18f, -8f);

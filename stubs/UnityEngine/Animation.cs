@@ -43,7 +43,6 @@ namespace UnityEngine {
 		float startTime;
 		bool playing;
 		public WrapMode wrapMode;
-		public float weight = 1f;
 
 		internal AnimationState(Animation owner, AnimationClip clip, string name) {
 			this.owner = owner;
@@ -101,11 +100,6 @@ namespace UnityEngine {
 				timeAtStart = value;
 				startTime = Time.time;
 			}
-		}
-
-		public float normalizedTime {
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
 		}
 
 		public bool enabled {
@@ -187,11 +181,6 @@ namespace UnityEngine {
 			Array.Copy(old, added, old.Length);
 			added[old.Length] = new AnimationState(this, clip, newName);
 			states = added;
-		}
-
-		public AnimationClip GetClip(string name) {
-			AnimationState state = Find(name);
-			return state == null ? null : state.clip;
 		}
 
 		public bool isPlaying {

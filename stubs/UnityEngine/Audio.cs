@@ -10,7 +10,6 @@ namespace UnityEngine {
 		public bool mute;
 		public float pitch = 1f;
 		public float volume = 1f;
-		public bool playOnAwake = true;
 		bool playing;
 		float startedAt;
 
@@ -26,8 +25,5 @@ namespace UnityEngine {
 			playing = false;
 		}
 
-		public void Pause() {
-			playing = false;
-		}
 	}
 }

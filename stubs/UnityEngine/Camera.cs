@@ -4,10 +4,7 @@ namespace UnityEngine {
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public int cullingMask = -1;
 		public float fieldOfView = 60f;
-		public bool orthographic;
-		public float orthographicSize = 5f;
 		public float depth;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
 		public float fov {
 			get { return fieldOfView; }

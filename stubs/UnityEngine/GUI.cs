@@ -4,11 +4,6 @@ using System.Globalization;
 using System.Text;
 
 namespace UnityEngine {
-	public enum ScaleMode {
-		StretchToFill = 0,
-		ScaleAndCrop = 1,
-		ScaleToFit = 2
-	}
 
 	public enum EventType {
 		MouseDown = 0,
@@ -105,10 +100,6 @@ namespace UnityEngine {
 			items.Add(item);
 		}
 
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) {
-			DrawTexture(position, image);
-		}
-
 		public static void SetNextControlName(string name) {
 			nextControlName = name;
 		}
@@ -117,9 +108,6 @@ namespace UnityEngine {
 			focusedControl = name ?? "";
 		}
 
-		public static string GetNameOfFocusedControl() {
-			return focusedControl;
-		}
 	}
 
 	public class GUILayout {
@@ -157,10 +145,6 @@ namespace UnityEngine {
 
 		public static GUILayoutOption Width(float width) {
 			return new GUILayoutOption("width", width);
-		}
-
-		public static GUILayoutOption Height(float height) {
-			return new GUILayoutOption("height", height);
 		}
 
 		public static GUILayoutOption MinWidth(float minWidth) {

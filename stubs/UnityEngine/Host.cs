@@ -29,11 +29,6 @@ namespace UnityEngine {
 			Input.tapped.Add(key);
 		}
 
-		public static void ReleaseAllKeys() {
-			Input.hostHeld.Clear();
-			Input.tapped.Clear();
-		}
-
 		public static void RunFrame() {
 			Engine.RunFrame();
 		}

@@ -12,10 +12,6 @@ namespace UnityEngine {
 			set { objectName = value; }
 		}
 
-		public int GetInstanceID() {
-			return instanceID;
-		}
-
 		internal static bool IsNull(Object o) {
 			return (object)o == null || o.destroyed;
 		}

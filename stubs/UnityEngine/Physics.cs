@@ -58,7 +58,6 @@ namespace UnityEngine {
 		public bool isKinematic;
 		public bool useGravity = true;
 		public Vector3 velocity;
-		public float mass = 1f;
 	}
 
 	public struct RaycastHit {
@@ -106,14 +105,6 @@ namespace UnityEngine {
 			return layer;
 		}
 
-		public static string LayerToName(int layer) {
-			if (layer >= 0 && layer < builtIn.Length) return builtIn[layer];
-			foreach (KeyValuePair<string, int> pair in added) {
-				if (pair.Value == layer) return pair.Key;
-			}
-			return "";
-		}
-
 		internal static void Reset() {
 			added.Clear();
 		}
@@ -135,10 +126,6 @@ namespace UnityEngine {
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
 			ignoredLayers[layer1, layer2] = ignore;
 			ignoredLayers[layer2, layer1] = ignore;
-		}
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) {
-			return ignoredLayers[layer1, layer2];
 		}
 
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) {

@@ -28,7 +28,6 @@ namespace UnityEngine {
 		public string text = "";
 		public Color color = Color.white;
 		public int fontSize;
-		public float characterSize = 1f;
 	}
 
 	public class GUITexture : Behaviour {

@@ -3,7 +3,6 @@ namespace UnityEngine {
 	public struct Resolution {
 		public int width;
 		public int height;
-		public int refreshRate;
 	}
 
 	public class Screen {
@@ -13,7 +12,6 @@ namespace UnityEngine {
 		public static int width { get { return screenWidth; } }
 		public static int height { get { return screenHeight; } }
 		public static bool fullScreen;
-		public static float dpi = 96f;
 
 		static bool cursorVisible = true;
 
@@ -26,7 +24,6 @@ namespace UnityEngine {
 			Resolution r = new Resolution();
 			r.width = width;
 			r.height = height;
-			r.refreshRate = 60;
 			return r;
 		}
 
@@ -39,10 +36,6 @@ namespace UnityEngine {
 					MakeResolution(1920, 1080)
 				};
 			}
-		}
-
-		public static Resolution currentResolution {
-			get { return MakeResolution(screenWidth, screenHeight); }
 		}
 
 		public static void SetResolution(int width, int height, bool fullscreen) {
@@ -60,10 +53,6 @@ namespace UnityEngine {
 
 		public static string[] names {
 			get { return new string[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; }
-		}
-
-		public static int GetQualityLevel() {
-			return level;
 		}
 
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) {

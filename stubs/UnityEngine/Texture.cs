@@ -5,12 +5,6 @@ using System.Text;
 using StbImageSharp;
 
 namespace UnityEngine {
-	public enum TextureFormat {
-		Alpha8 = 1,
-		RGB24 = 3,
-		RGBA32 = 4,
-		ARGB32 = 5
-	}
 
 	public class Texture : Object {
 		protected Texture() {
@@ -31,9 +25,6 @@ namespace UnityEngine {
 			pixels = new Color32[width * height];
 		}
 
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) {
-		}
-
 		public override int width { get { return texWidth; } }
 		public override int height { get { return texHeight; } }
 
@@ -44,17 +35,6 @@ namespace UnityEngine {
 		public void SetPixels32(Color32[] colors) {
 			if (colors == null || colors.Length < pixels.Length) throw new ArgumentException("Array size must be at least width*height");
 			Array.Copy(colors, pixels, pixels.Length);
-		}
-
-		public Color GetPixel(int x, int y) {
-			x = Mathf.Clamp(x, 0, texWidth - 1);
-			y = Mathf.Clamp(y, 0, texHeight - 1);
-			return pixels[y * texWidth + x];
-		}
-
-		public void SetPixel(int x, int y, Color color) {
-			if (x < 0 || y < 0 || x >= texWidth || y >= texHeight) return;
-			pixels[y * texWidth + x] = color;
 		}
 
 		public void Apply() {
@@ -111,36 +91,23 @@ namespace UnityEngine {
 	}
 
 	public class WWW {
-		string url;
 		Texture2D loadedTexture;
-		byte[] data;
-		string errorText;
 
 		public WWW(string url) {
-			this.url = url;
 			if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) {
 				string path = url.Substring(7);
 				if (path.Length > 2 && path[0] == '/' && path[2] == ':') path = path.Substring(1);
 				if (File.Exists(path)) {
-					data = File.ReadAllBytes(path);
 					try {
-						loadedTexture = Texture2D.FromBytes(data);
+						loadedTexture = Texture2D.FromBytes(File.ReadAllBytes(path));
 						loadedTexture.name = Path.GetFileNameWithoutExtension(path);
 					} catch (Exception) {
 						loadedTexture = null;
 					}
-				} else {
-					errorText = "Couldn't open file " + path;
 				}
-			} else {
-				errorText = "no network";
 			}
 		}
 
-		public string text { get { return data == null ? "" : Encoding.UTF8.GetString(data); } }
-		public byte[] bytes { get { return data; } }
 		public Texture2D texture { get { return loadedTexture; } }
-		public string error { get { return errorText; } }
-		public bool isDone { get { return true; } }
 	}
 }

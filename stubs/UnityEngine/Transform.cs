@@ -47,11 +47,6 @@ namespace UnityEngine {
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles {
-			get { return localRot.eulerAngles; }
-			set { localRot = Quaternion.Euler(value); }
-		}
-
 		public Vector3 TransformPoint(Vector3 point) {
 			return rotation * Vector3.Scale(lossyScale, point) + position;
 		}
@@ -93,10 +88,6 @@ namespace UnityEngine {
 				while ((object)t.parentTf != null) t = t.parentTf;
 				return t;
 			}
-		}
-
-		public int childCount {
-			get { return children.Count; }
 		}
 
 		public Transform GetChild(int index) {
