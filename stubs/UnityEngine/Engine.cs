@@ -349,6 +349,7 @@ namespace UnityEngine {
 			pendingDestroy.Clear();
 			foreach (Object obj in list) DestroyNow(obj);
 			Compact();
+			Physics.ForgetDestroyed();
 		}
 
 		internal static void LoadLevel(string name) {
