@@ -100,4 +100,28 @@ public class MenuTests {
 			Assert.DoesNotContain("continue", Host.GUIText);
 		}
 	}
+
+	[Fact]
+	public void WithAGamepadPluggedInTheAdventureAsksForItAndItsStickWalksAndItsButtonJumps() {
+		using (GameRun game = new GameRun()) {
+			Host.PlugGamepad(1);
+			Choose(game, 0);
+			Choose(game, 0);
+			Assert.Contains("use default gamepad controls?", Host.GUIText);
+			Choose(game, 0);
+
+			game.Start("Hub0");
+			Host.PlugGamepad(1);
+			Transform player = GameHandler.Instance.GetPlayer(0).transform;
+			float x = player.position.x;
+			Host.SetGamepadStick(1, 1f, 0f);
+			Host.RunFrames(30);
+			Host.SetGamepadStick(1, 0f, 0f);
+			Assert.True(player.position.x > x + 1f);
+			float y = player.position.y;
+			Host.SetGamepadButton(1, 2, true);
+			Host.RunFrames(10);
+			Assert.True(player.position.y > y + 0.5f);
+		}
+	}
 }

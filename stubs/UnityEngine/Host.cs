@@ -29,6 +29,19 @@ namespace UnityEngine {
 			Input.tapped.Add(key);
 		}
 
+		// Gamepad 1 to 4: its buttons are Unity's JoystickNButtonM keys, its left stick the axes that Input.GetAxis names.
+		public static void PlugGamepad(int number) {
+			Input.gamepads[number] = "Gamepad " + number;
+		}
+
+		public static void SetGamepadButton(int number, int button, bool held) {
+			SetKey((KeyCode)Enum.Parse(typeof(KeyCode), "Joystick" + number + "Button" + button), held);
+		}
+
+		public static void SetGamepadStick(int number, float x, float y) {
+			Input.sticks[number] = new Vector2(x, y);
+		}
+
 		public static void RunFrame() {
 			Engine.RunFrame();
 		}

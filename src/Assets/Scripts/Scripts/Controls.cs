@@ -8,6 +8,7 @@ public class Controls : MonoBehaviour {
 	public bool init;
 
 	static string[,] buttons = EmptyButtons();
+	static bool[,] stickHeld = new bool[4, 12];
 
 	static readonly string[] arrowKeys = new string[] {"", "rightarrow", "leftarrow", "uparrow", "downarrow", "x", "c", "z", "v", "b", "i", "p"};
 	static readonly string[] wasdKeys = new string[] {"", "d", "a", "w", "s", "f", "g", "space", "q", "r", "tab", "t"};
@@ -43,32 +44,53 @@ public class Controls : MonoBehaviour {
 
 	static bool GetKeyCode(string s, out KeyCode key) {
 		key = KeyCode.None;
-		if (s == string.Empty || s[0] == 'X') //no gamepads are read
+		if (s == string.Empty)
 			return false;
+		if (s[0] == 'X') //a gamepad button: "X" + pad, "B" + button, "+"
+			return s[2] == 'B' && Enum.TryParse<KeyCode>("Joystick" + s[1] + "Button" + s.Substring(3, s.Length - 4), out key);
 		return Enum.TryParse<KeyCode>(s, true, out key);
+	}
+
+	//how far a gamepad's stick is pushed the way the string names ("X" + pad, "LSX" or "LSY", "+" or "-"); 0 for other strings
+	static float GetStick(string s) {
+		if (s == string.Empty || s[0] != 'X' || s[2] != 'L')
+			return 0f;
+		float value = Input.GetAxis("Joystick" + s[1] + s[4]);
+		return Mathf.Max(0f, s[5] == '+' ? value : -value);
+	}
+
+	void LateUpdate() {
+		for (int i = 0; i < 4; i++) {
+			for (int j = 0; j < 12; j++) {
+				stickHeld[i, j] = GetStick(buttons[i, j]) > 0.5f;
+			}
+		}
 	}
 
 	public static bool GetNewButton(int player, Button b) {
 		KeyCode key;
-		return GetKeyCode(buttons[player, (int)b], out key) && Input.GetKeyDown(key);
+		return (GetStick(buttons[player, (int)b]) > 0.5f && !stickHeld[player, (int)b]) || (GetKeyCode(buttons[player, (int)b], out key) && Input.GetKeyDown(key));
 	}
 
 	public static bool GetButton(int player, Button b) {
 		KeyCode key;
-		return GetKeyCode(buttons[player, (int)b], out key) && Input.GetKey(key);
+		return GetStick(buttons[player, (int)b]) > 0.5f || (GetKeyCode(buttons[player, (int)b], out key) && Input.GetKey(key));
 	}
 
 	public static Vector2 GetMoveAxis(int player) {
 		Vector2 axis = Vector2.zero;
-		if (GetButton(player, Button.right))
-			axis.x += 1;
-		if (GetButton(player, Button.left))
-			axis.x -= 1;
-		if (GetButton(player, Button.up))
-			axis.y += 1;
-		if (GetButton(player, Button.down))
-			axis.y -= 1;
+		axis.x += GetMove(player, Button.right);
+		axis.x -= GetMove(player, Button.left);
+		axis.y += GetMove(player, Button.up);
+		axis.y -= GetMove(player, Button.down);
 		return axis;
+	}
+
+	static float GetMove(int player, Button b) {
+		KeyCode key;
+		if (GetKeyCode(buttons[player, (int)b], out key))
+			return Input.GetKey(key) ? 1f : 0f;
+		return GetStick(buttons[player, (int)b]);
 	}
 
 	public static bool MovementIsAxisControlled(int player) {
@@ -110,6 +132,8 @@ public class Controls : MonoBehaviour {
 	public static string PressedKey {
 		get {
 			foreach (KeyCode key in Enum.GetValues(typeof(KeyCode))) {
+				if (key >= KeyCode.Joystick1Button0 && Input.GetKeyDown(key))
+					return "X" + key.ToString()[8] + "B" + key.ToString().Substring(15) + "+";
 				if (key != KeyCode.None && Input.GetKeyDown(key))
 					return key.ToString().ToLower();
 			}
