@@ -18,6 +18,11 @@ public static class Program {
 		Host.LoadFirstScene("StartScreen");
 
 		TerminalInput input = new TerminalInput();
+		int pad = Array.IndexOf(args, "--gamepad");
+		if (pad >= 0) {
+			input.gamepad = int.Parse(args[pad + 1]);
+			Host.PlugGamepad(input.gamepad);
+		}
 		input.Start();
 		Stopwatch clock = Stopwatch.StartNew();
 		double frameTime = 1.0 / 60.0;
@@ -38,7 +43,11 @@ public static class Program {
 }
 
 // Keys typed in the terminal, fed to Input: a key is held for a while after it is typed, and the terminal's key repeat keeps it held.
+// With a gamepad plugged in, the digits 0 to 6 are its buttons and L, H, K, J push its stick right, left, up, down.
 public class TerminalInput {
+
+	public int gamepad;
+	static readonly KeyCode[] stickKeys = new KeyCode[] {KeyCode.L, KeyCode.H, KeyCode.K, KeyCode.J};
 
 	struct KeyEvent {
 		public KeyCode key;
@@ -141,21 +150,34 @@ public class TerminalInput {
 		}
 		foreach (KeyCode key in new List<KeyCode>(releaseAt.Keys)) {
 			if (now >= releaseAt[key]) {
-				Host.SetKey(key, false);
+				SetKey(key, false);
 				releaseAt.Remove(key);
 			}
 		}
 		if (pending.Count > 0) {
 			KeyCode key = pending[0];
 			if (releaseAt.ContainsKey(key)) {
-				Host.SetKey(key, false);
+				SetKey(key, false);
 				releaseAt.Remove(key);
 			}
 			else {
-				Host.SetKey(key, true);
+				SetKey(key, true);
 				releaseAt[key] = now + 0.5;
 				pending.RemoveAt(0);
 			}
 		}
+		if (gamepad > 0)
+			Host.SetGamepadStick(gamepad, Held(0) - Held(1), Held(2) - Held(3));
+	}
+
+	float Held(int stickKey) {
+		return releaseAt.ContainsKey(stickKeys[stickKey]) ? 1f : 0f;
+	}
+
+	void SetKey(KeyCode key, bool held) {
+		if (gamepad > 0 && key >= KeyCode.Alpha0 && key <= KeyCode.Alpha6)
+			Host.SetGamepadButton(gamepad, key - KeyCode.Alpha0, held);
+		else if (gamepad == 0 || Array.IndexOf(stickKeys, key) < 0)
+			Host.SetKey(key, held);
 	}
 }
