@@ -8,6 +8,7 @@ public static partial class GamePrefabs {
 	public static GameObject airBaddie;
 	public static GameObject roamer;
 	public static GameObject fighter;
+	public static GameObject lobbyFighter;
 	public static FamilyScript[] families;
 	static GameObject spawnEffect;
 
@@ -94,6 +95,8 @@ public static partial class GamePrefabs {
 		fighter = Enemy("Fighter", AIBrainCapScript.AIType.FIGHTER, Attack("fighterPunch", false, 2f), Attack("fighterDash", true, 6f), Shield());
 		fighter.GetComponent<AIBrainCapScript>().specialAbilityChance = 0.3f;
 		fighter.GetComponent<DynamicObject>().respawn = true;
+		lobbyFighter = Enemy("LobbyFighter", AIBrainCapScript.AIType.FIGHTER, Attack("fighterPunch", false, 2f), Attack("fighterDash", true, 6f), Shield());
+		lobbyFighter.GetComponent<AIBrainCapScript>().specialAbilityChance = 0.3f;
 
 		ArrayUtilities.AddToAbilityArray(Summon(Enemy("Minion", AIBrainCapScript.AIType.GROUND_BADDIE, Attack("minionPunch", false, 2f))), ref miniBoss.GetComponent<CreatureScript>().abilitySlots);
 		miniBoss.GetComponent<DynamicObject>().fullLives = 6;
@@ -120,7 +123,7 @@ public static partial class GamePrefabs {
 			EndlessBattleSpawnerScript spawner = new GameObject("EndlessBattleSpawner").AddComponent<EndlessBattleSpawnerScript>();
 			spawner.transform.position = new Vector3(30, 3, 0);
 			spawner.faction = Faction.ENEMIES;
-			spawner.creaturePrefabs = new GameObject[] {fighter};
+			spawner.creaturePrefabs = new GameObject[] {lobbyFighter};
 			spawner.spawnEffect = spawnEffect;
 		}
 	}

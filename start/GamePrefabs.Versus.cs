@@ -22,6 +22,7 @@ public static partial class GamePrefabs {
 		b.action = action;
 		b.gotoMenu = gotoMenu;
 		b.onScreenPos = new Vector2(x, y);
+		b.fades = gotoMenu != MenuScript.MenuType.NONE && gotoMenu != MenuScript.MenuType.SELECT_LEVEL_FIGHT || type == MenuScript.ActionType.GOTO_SCENE;
 		return b;
 	}
 
@@ -68,6 +69,8 @@ public static partial class GamePrefabs {
 		MenuScript menu = Host.NewPrefab("LevelSelect").AddComponent<MenuScript>();
 		menu.menu = new MenuScript.Menu[] {start, select};
 		menu.makeSound = true;
+		menu.screenFadeObjectPrefab = Host.NewPrefab("MenuFade");
+		menu.screenFadeObjectPrefab.AddComponent<MenuFadeScript>().tex = Blank("menuFade", 4, 4);
 		levelSelect = menu.gameObject;
 	}
 

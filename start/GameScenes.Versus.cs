@@ -44,6 +44,8 @@ public static partial class GameScenes {
 		}
 		if (name.StartsWith("tournamentArena"))
 			lvl.source = (Texture2D)Resources.Load("Levels/Tournament");
+		if (name.StartsWith("battleArena"))
+			lvl.source = (Texture2D)Resources.Load("Levels/Arena");
 		if (name.StartsWith("battleArena") || name.StartsWith("tournamentArena")) {
 			CameraController cam = Camera.main.GetComponent<CameraController>();
 			cam.state = CameraController.State.FLYTHROUGH;

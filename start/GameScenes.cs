@@ -30,7 +30,7 @@ public static partial class GameScenes {
 			names.Add("Lvl" + i + "Stage2");
 			names.Add("Lvl" + i + "Fight");
 		}
-		foreach (int arena in new int[] {1, 9, 16, 22}) {
+		foreach (string arena in new string[] {"1", "9", "16", "Custom4"}) {
 			names.Add("battleArena" + arena);
 		}
 		for (int i = 0; i < 3; i++) {
@@ -58,6 +58,12 @@ public static partial class GameScenes {
 		CameraController controller = cam.AddComponent<CameraController>();
 		controller.state = CameraController.State.TARGETS;
 		controller.defaultDistance = new Vector3(0, 1, -10);
+		controller.minDistanceZ = -12f;
+		controller.maxDistanceZ = -22f;
+		controller.minDistanceY = 1f;
+		controller.maxDistanceY = 2f;
+		controller.minDistanceBetweenTargetsForCameraAdaption = 4f;
+		controller.maxDistanceBetweenTargetsForCameraAdaption = 24f;
 		controller.flyThrough = new CameraController.FlyThroughSettings();
 		controller.dangerTex = GamePrefabs.Blank("danger", 4, 4);
 		StatusScript status = cam.AddComponent<StatusScript>();
@@ -100,7 +106,7 @@ public static partial class GameScenes {
 		lvl.specialCreatures = new LevelScript.LevelCreaturesSettings[0];
 		lvl.familyData = new FamilyScript[0];
 		string name = Application.loadedLevelName;
-		if (name.StartsWith("battleArenaCustom")) {
+		if (name.StartsWith("battleArenaCustom") && int.Parse(name.Substring("battleArenaCustom".Length)) < 3) {
 			lvl.custom = true;
 			lvl.customLevelNum = int.Parse(name.Substring("battleArenaCustom".Length));
 		}

@@ -54,10 +54,8 @@ public class AITests {
 	public void TheLobbysFighterAttacksKeepsItsSpacingAndDefends() {
 		using (GameRun game = new GameRun()) {
 			game.Start("BattleLobby");
-			for (int i = 0; i < 30 && GameHandler.Instance.GetAmountPlayers() < 2; i++) {
-				Host.RunFrames(60);
-			}
-			AIBrainCapScript fighter = GameHandler.Instance.GetPlayer(1).GetComponent<AIBrainCapScript>();
+			Host.RunFrames(21 * 60);
+			AIBrainCapScript fighter = GameHandler.Instance.GetCreature(0).GetComponent<AIBrainCapScript>();
 			FighterAI ai = (FighterAI)fighter.GetAI();
 			Transform player = PlayerAt(24);
 			ai.SetState(FighterAI.State.ATTACK, fighter);
