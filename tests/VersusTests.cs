@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -48,6 +50,57 @@ public class VersusTests {
 			Assert.Equal("battleArena1", Application.loadedLevelName);
 			Assert.Equal(GameState.BATTLE_MATCH, GameHandler.Instance.gameState);
 		}
+	}
+
+	[Fact]
+	public void ArenaTwentyTwoStartsAMatch() {
+		using (GameRun game = new GameRun()) {
+			game.Start("LevelSelect");
+			GameHandler.Instance.SetPlayersToSpawn(2);
+			game.Press(KeyCode.Return);
+			Press(game, KeyCode.DownArrow, 7);
+			Assert.Contains("> arena 22", Host.GUIText);
+			game.Press(KeyCode.Return);
+			Host.RunFrames(90);
+			Assert.Equal("battleArenaCustom4", Application.loadedLevelName);
+			Assert.Equal(GameState.BATTLE_MATCH, GameHandler.Instance.gameState);
+			Assert.False(LevelScript.Instance.custom);
+			Assert.Equal(4f, Player(1).transform.position.x, 1);
+		}
+	}
+
+	// Up to half a minute until the lobby's spawner brings a creature hostile to the players.
+	static Transform LobbyFighter() {
+		Transform fighter = null;
+		for (int i = 0; i < 30 && fighter == null; i++) {
+			Host.RunFrames(60);
+			fighter = GameHandler.Instance.GetClosestHostile(Vector3.zero, Player(0).GetFaction());
+		}
+		return fighter;
+	}
+
+	[Fact]
+	public void TheBattleLobbysFighterComesAgainAfterItIsBeaten() {
+		StringWriter log = new StringWriter();
+		TextWriter output = Console.Out;
+		Console.SetOut(log);
+		try {
+			using (GameRun game = new GameRun()) {
+				game.Start("LevelSelect");
+				GameHandler.Instance.SetPlayersToSpawn(2);
+				Press(game, KeyCode.DownArrow, 5);
+				game.Press(KeyCode.Return);
+				Transform fighter = LobbyFighter();
+				Assert.True(fighter != null);
+				fighter.GetComponent<DynamicObject>().Die();
+				Transform next = LobbyFighter();
+				Assert.True(next != null && next != fighter);
+			}
+		}
+		finally {
+			Console.SetOut(output);
+		}
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
 	[Fact]
