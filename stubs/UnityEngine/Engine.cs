@@ -402,7 +402,7 @@ namespace UnityEngine {
 			RunPass(m => m.lateUpdate);
 			Physics.UpdateTriggers();
 			GUI.BeginFrame();
-			RunPass(m => m.onGUI);
+			RunPass(m => { GUI.color = Color.white; return m.onGUI; }); //each OnGUI starts with the GUI colour reset, as in Unity
 			string text = GUI.EndFrame() + WorldText();
 			guiChanged = text != guiText;
 			guiText = text;

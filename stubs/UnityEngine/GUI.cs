@@ -94,7 +94,7 @@ namespace UnityEngine {
 		}
 
 		public static void DrawTexture(Rect position, Texture image) {
-			if (image == null) return;
+			if (image == null || color.a <= 0f) return;
 			Item item = new Item();
 			item.text = "(texture " + (string.IsNullOrEmpty(image.name) ? "unnamed" : image.name) + ")";
 			items.Add(item);
