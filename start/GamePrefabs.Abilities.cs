@@ -130,13 +130,13 @@ public static partial class GamePrefabs {
 		speedStat.addAirJumps = 1;
 
 		CreatureScript enemy = dummyEnemy.GetComponent<CreatureScript>();
-		enemy.partSpots[1].part = AbilityPart("speedHead", BoneType.HEAD, 1, speedStat);
-		enemy.partSpots[2].part = AbilityPart("bomberHip", BoneType.HIP, 2, bombPlace);
-		enemy.partSpots[3].part = AbilityPart("blasterArm", BoneType.ARM, 3, blaster);
-		enemy.partSpots[4].part = AbilityPart("gunArm", BoneType.ARM, 3, gun);
-		enemy.partSpots[5].part = AbilityPart("dashLeg", BoneType.LEG, 4, dash);
-		enemy.partSpots[6].part = AbilityPart("stingLeg", BoneType.LEG, 4, poisonJab);
-		enemy.partSpots[7].part = AbilityPart("wallShoulder", BoneType.SHOULDER, 5, wallSpray);
+		enemy.partSpots[1].part = AbilityPart("speedHead", BoneType.HEAD, 13, speedStat);
+		enemy.partSpots[2].part = AbilityPart("bomberHip", BoneType.HIP, 14, bombPlace);
+		enemy.partSpots[3].part = AbilityPart("blasterArm", BoneType.ARM, 15, blaster);
+		enemy.partSpots[4].part = AbilityPart("gunArm", BoneType.ARM, 16, gun);
+		enemy.partSpots[5].part = AbilityPart("dashLeg", BoneType.LEG, 17, dash);
+		enemy.partSpots[6].part = AbilityPart("stingLeg", BoneType.LEG, 18, poisonJab);
+		enemy.partSpots[7].part = AbilityPart("wallShoulder", BoneType.SHOULDER, 19, wallSpray);
 
 		MiniBossRollAbilityScript roll = Special<MiniBossRollAbilityScript>("roll", 30f);
 		roll.speed = 20f;

@@ -122,9 +122,9 @@ public static partial class GamePrefabs {
 		ClosedRoomTriggerScript room = closedRoom.AddComponent<ClosedRoomTriggerScript>();
 		room.closeBlockColor = close.color;
 		room.closeBlocksFrom1 = new Vector2(18f, 2f);
-		room.closeBlocksSize1 = new Vector2(1f, 3f);
+		room.closeBlocksSize1 = new Vector2(1f, 13f);
 		room.closeBlocksFrom2 = new Vector2(36f, 2f);
-		room.closeBlocksSize2 = new Vector2(1f, 3f);
+		room.closeBlocksSize2 = new Vector2(1f, 13f);
 		room.spawnLocations = new Vector2[] {new Vector2(24f, 6f), new Vector2(32f, 6f)};
 		room.creatureFamilies = new FamilyScript[] {families[0], families[0]};
 		room.checkPointPos = new Vector2(26f, 2f);

@@ -103,10 +103,10 @@ public static partial class GamePrefabs {
 		families = new FamilyScript[] {Family("GroundBaddies", groundBaddie, groundBaddieColor), Family("AirBaddies", airBaddie, airBaddieColor), Family("Roamers", roamer, roamerColor)};
 	}
 
-	// The creatures of a level scene: the families in the hubs and stages, a boss in the fight scenes, endless fighters in the battle lobby.
+	// The creatures of a level scene: the families in the stages, a boss in the fight scenes, endless fighters in the battle lobby.
 	public static void PlaceCreatures(LevelScript lvl) {
 		string name = Application.loadedLevelName;
-		if (name.StartsWith("Hub") || name.Contains("Stage")) {
+		if (name.Contains("Stage")) {
 			lvl.familyData = families;
 		}
 		else if (name.StartsWith("Lvl")) {

@@ -70,6 +70,11 @@ public static partial class GamePrefabs {
 		PickUpScript bitPickUp = PickUp<PickUpScript>(bit, 0.3f);
 		bitPickUp.minBlastOffSpeed = 2f;
 		bitPickUp.maxBlastOffSpeed = 5f;
+		BlockDataScript.Reward reward = new BlockDataScript.Reward();
+		reward.obj = bit;
+		reward.occurence = 1f;
+		reward.amount = 1;
+		blockDataHolder.GetComponent<BlockDataHolderScript>().blockData[3].rewards = new BlockDataScript.Reward[] {reward};
 	}
 
 	static GameObject Indicator<T>(string name) where T : IndicatorScript {

@@ -12,7 +12,7 @@ public static partial class GameScenes {
 			UnityEngine.Object.Instantiate(GamePrefabs.introTeller);
 		}
 		else if (name.StartsWith("Hub-1")) {
-			UnityEngine.Object.Instantiate(GamePrefabs.tutorialTalker, new Vector3(10f, 2.3f, 0f), Quaternion.identity);
+			((GameObject)UnityEngine.Object.Instantiate(GamePrefabs.tutorialTalker, new Vector3(10f, 2.3f, 0f), Quaternion.identity)).GetComponent<DynamicObject>().SetFaction(1);
 		}
 		else if (name.StartsWith("Hub")) {
 			BossDoorScript doors = new GameObject("BossDoors").AddComponent<BossDoorScript>();
@@ -21,8 +21,8 @@ public static partial class GameScenes {
 			for (int i = 0; i < doors.doorPos.Length; i++) {
 				doors.doorPos[i] = new Vector2(16 + 2 * i, 13);
 			}
-			UnityEngine.Object.Instantiate(GamePrefabs.shopKeeper, new Vector3(11f, 2.3f, 0f), Quaternion.identity);
-			UnityEngine.Object.Instantiate(GamePrefabs.talker, new Vector3(2f, 2.3f, 0f), Quaternion.identity);
+			((GameObject)UnityEngine.Object.Instantiate(GamePrefabs.shopKeeper, new Vector3(11f, 2.3f, 0f), Quaternion.identity)).GetComponent<DynamicObject>().SetFaction(1);
+			((GameObject)UnityEngine.Object.Instantiate(GamePrefabs.talker, new Vector3(2f, 2.3f, 0f), Quaternion.identity)).GetComponent<DynamicObject>().SetFaction(1);
 		}
 		else if (name.Contains("Stage")) {
 			lvl.source = (Texture2D)Resources.Load("Levels/Stage");

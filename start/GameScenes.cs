@@ -11,7 +11,7 @@ public static partial class GameScenes {
 		foreach (string name in LevelSceneNames()) {
 			Host.RegisterScene(name, BuildLevel);
 		}
-		foreach (string hub in new string[] {"Hub-2", "Hub0"}) {
+		foreach (string hub in new string[] {"Hub-1", "Hub-1JS", "Hub0"}) {
 			Host.RegisterScene(hub, BuildHubWithPart);
 		}
 		RegisterVersus();

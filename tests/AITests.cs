@@ -18,9 +18,11 @@ public class AITests {
 	[Fact]
 	public void AGroundBaddieThatSeesAPlayerGoesTowardItAndAttacks() {
 		using (GameRun game = new GameRun()) {
-			game.Start("Hub0");
-			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(0).GetComponent<AIBrainCapScript>();
+			game.Start("Lvl0Stage0");
+			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(1).GetComponent<AIBrainCapScript>();
 			Assert.Equal(AIBrainCapScript.AIType.GROUND_BADDIE, baddie.aiType);
+			GameHandler.Instance.GetCreature(4).dynamic.Die();
+			GameHandler.Instance.GetCreature(3).dynamic.Die();
 			float startX = baddie.transform.position.x;
 			Transform player = PlayerAt(startX - 6);
 			bool attacked = false;
@@ -38,8 +40,8 @@ public class AITests {
 	[Fact]
 	public void AnAirBaddieFliesTowardItsTarget() {
 		using (GameRun game = new GameRun()) {
-			game.Start("Hub0");
-			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(2).GetComponent<AIBrainCapScript>();
+			game.Start("Lvl0Stage0");
+			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(3).GetComponent<AIBrainCapScript>();
 			Assert.Equal(AIBrainCapScript.AIType.AIR_BADDIE, baddie.aiType);
 			Transform player = PlayerAt(baddie.transform.position.x - 8);
 			float distance = Mathf.Abs(player.position.x - baddie.transform.position.x);
@@ -121,8 +123,8 @@ public class AITests {
 	[Fact]
 	public void ACreatureFarFromEveryCameraSleepsAndWakesWithANewAI() {
 		using (GameRun game = new GameRun()) {
-			game.Start("Hub0");
-			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(0).GetComponent<AIBrainCapScript>();
+			game.Start("Lvl0Stage0");
+			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(1).GetComponent<AIBrainCapScript>();
 			AI before = baddie.GetAI();
 			CameraController.Instance.deactivateAIAtDist = 5;
 			Host.RunFrames(30);

@@ -80,7 +80,7 @@ public class PartsTests {
 
 			// the part that dropped in the hub
 			Hold(KeyCode.RightArrow, 90);
-			Assert.Contains(creature.inventory.items, item => item.name == "boostArm");
+			Assert.Contains(creature.inventory.items, item => item.name == "blasterArm");
 		}
 	}
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-//a door: in a hub it enters the level of the game progress, elsewhere (the tutorial hub, the stage's exit barrel) it leads on; a boss door enters the boss fight of its level; a lobby's door leads to the level select or the next tournament round
+//a door: in a hub it enters the level of the game progress (a finished game's hub has none), elsewhere (the tutorial hub, the stage's exit barrel) it leads on; a boss door enters the boss fight of its level; a lobby's door leads to the level select or the next tournament round
 public class DoorBlockDataScript : BlockDataScript {
 
 	public bool boss;
@@ -18,7 +18,9 @@ public class DoorBlockDataScript : BlockDataScript {
 			game.StartNextTournamentRound();
 		}
 		else if (game.InMainHub() && game.GetGameProgress() >= 0) {
-			game.StartLevel(game.GetGameProgress());
+			if (game.GetGameProgress() < 7) {
+				game.StartLevel(game.GetGameProgress());
+			}
 		}
 		else {
 			game.LoadNext();
