@@ -97,6 +97,7 @@ public class AdventureTests {
 			game.Start("Hub0");
 			CreatureScript player = PlayerAt(9f).GetComponent<CreatureScript>();
 			PressUntil(game, KeyCode.X, () => Host.GUIText.Contains("Price:"));
+			Host.RunFrames(3600);
 			PressUntil(game, KeyCode.X, () => Host.GUIText.Contains("enough bits for that one."));
 			Assert.Contains("You don't have enough bits for that one.", Host.GUIText);
 			Assert.Empty(player.inventory.items);

@@ -92,6 +92,31 @@ public class InventoryTests {
 	}
 
 	[Fact]
+	public void TheTutorialHubsPartTakesItsAbilityOnlyOnUpAndUpWithSpecialUsesIt() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub-1");
+			CreatureScript creature = GameHandler.Instance.GetPlayer(0).GetComponent<CreatureScript>();
+			for (int i = 0; i < 20; i++) {
+				game.Press(KeyCode.X);
+			}
+			Host.SetKey(KeyCode.RightArrow, true);
+			Host.RunFrames(90);
+			Host.SetKey(KeyCode.RightArrow, false);
+			Choose(game, 0);
+			game.Press(KeyCode.X);
+			game.Press(KeyCode.RightArrow);
+			game.Press(KeyCode.X);
+			Assert.True(creature.SASlots[2] == null);
+			game.Press(KeyCode.UpArrow);
+			game.Press(KeyCode.X);
+			BaseAbility ability = creature.SASlots[1];
+			Host.SetKey(KeyCode.UpArrow, true);
+			game.Press(KeyCode.C);
+			Assert.True(ability.isBeingUsed);
+		}
+	}
+
+	[Fact]
 	public void TheStatsPageShowsThePartsAndTheTotals() {
 		using (GameRun game = new GameRun()) {
 			CreatureScript creature = PlayerWith(game, "Hub0", "boostArm");
