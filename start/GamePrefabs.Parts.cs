@@ -70,6 +70,7 @@ public static partial class GamePrefabs {
 		PickUpScript bitPickUp = PickUp<PickUpScript>(bit, 0.3f);
 		bitPickUp.minBlastOffSpeed = 2f;
 		bitPickUp.maxBlastOffSpeed = 5f;
+		//the breakable block drops a bit
 		BlockDataScript.Reward reward = new BlockDataScript.Reward();
 		reward.obj = bit;
 		reward.occurence = 1f;
