@@ -98,6 +98,7 @@ public static partial class GamePrefabs {
 
 		DiseaseAbilityScript disease = Ability<DiseaseAbilityScript>("greenDisease", Button.none, "any", 0f);
 		disease.alwaysUpdate = true;
+		disease.usageAI.use = new BaseAbility.AIUsage.Use[0];
 		disease.diseaseType = DiseaseAbilityScript.DiseaseType.GREEN;
 		disease.damage = 2;
 		disease.tick = 0.5f;
@@ -181,6 +182,7 @@ public static partial class GamePrefabs {
 		}
 		boss.bitsAmount = 20;
 		finalBoss.GetComponent<DynamicObject>().stunnable = false;
+		finalBoss.GetComponent<AIBrainCapScript>().updateAIInterval = 0f;
 		finalBoss.transform.Find("animHolder/anim/hip/legLeft").gameObject.AddComponent<FootStepScript>();
 		finalBoss.AddComponent<ShakeSometimesScript>();
 		finalBoss.AddComponent<EffectSpawnerScript>().Effect = Effect("bossSpark");

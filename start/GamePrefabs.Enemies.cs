@@ -85,7 +85,14 @@ public static partial class GamePrefabs {
 		groundBaddie = Enemy("GroundBaddie", AIBrainCapScript.AIType.GROUND_BADDIE, Attack("baddiePunch", false, 2f));
 		groundBaddie.GetComponent<MotionScript>().m.maxMoveSpeed = 4f;
 
-		airBaddie = Enemy("AirBaddie", AIBrainCapScript.AIType.AIR_BADDIE, Attack("baddieDive", true, 8f));
+		ProjectileScript baddieBall = Projectile("baddieBall", 5f, 10f);
+		baddieBall.homing = true;
+		baddieBall.targetingRange = 10f;
+		baddieBall.rotateSpeed = 4f;
+		SpecialAtkAbilityScript baddieShot = SpecialAtk<SpecialAtkAbilityScript>("baddieShot", 10f, "shoot", baddieBall, new Vector2(0.6f, 0f));
+		baddieShot.usageAI.aimForTarget = true;
+		baddieShot.canShootDown = true;
+		airBaddie = Enemy("AirBaddie", AIBrainCapScript.AIType.AIR_BADDIE, baddieShot);
 		airBaddie.GetComponent<MotionScript>().m.canFly = true;
 		airBaddie.GetComponent<MotionScript>().m.maxAirMoveSpeed = 6f;
 

@@ -58,7 +58,11 @@ public class AdventureTests {
 			GameHandler.Instance.StartLevelBoss(0);
 			Host.RunFrames(120);
 			Assert.Equal("Lvl0Fight", Application.loadedLevelName);
-			GameHandler.Instance.DestroyAllCreaturesHostileToPlayers();
+			DynamicObject boss = GameHandler.Instance.GetCreature(0).GetComponent<DynamicObject>();
+			boss.SetDamage(150);
+			PlayerAt(boss.transform.position.x - 1.2f);
+			PressUntil(game, KeyCode.X, () => boss == null);
+			Assert.True(boss == null);
 			Host.RunFrames(120);
 			Assert.Contains("Level 1 completed!", Host.GUIText);
 			Assert.Contains("Drill Arm", Host.GUIText);

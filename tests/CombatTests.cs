@@ -166,6 +166,36 @@ public class CombatTests {
 	}
 
 	[Fact]
+	public void APoisonedCreatureAttacksAgainAfterItsPoisonEnds() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			GameObject player = Player(6f);
+			Give(player, GamePrefabs.poisonJab, 0);
+			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(0).GetComponent<AIBrainCapScript>();
+			baddie.transform.position = new Vector3(7.2f, 2.3f, 0);
+			game.Press(KeyCode.C);
+			Host.RunFrames(10);
+			CreatureScript creature = baddie.GetComponent<CreatureScript>();
+			DiseaseAbilityScript poison = creature.Ability(creature.abilities.Count - 1) as DiseaseAbilityScript;
+			Assert.True(poison != null);
+			// the poison ends at the moment the brain may have chosen it
+			for (int i = 0; i < 300 && creature.abilities.Contains(poison); i++) {
+				Host.RunFrame();
+				if (baddie.usingAbility == creature.abilities.IndexOf(poison)) {
+					poison.Expire();
+				}
+			}
+			Assert.False(creature.abilities.Contains(poison));
+			bool attacked = false;
+			for (int i = 0; i < 300 && !attacked; i++) {
+				Host.RunFrame();
+				attacked = creature.GetAbilityInUse() != null;
+			}
+			Assert.True(attacked);
+		}
+	}
+
+	[Fact]
 	public void AStatAbilityRaisesTheStatsWhileAttached() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Hub0");
