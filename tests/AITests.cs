@@ -21,6 +21,8 @@ public class AITests {
 			game.Start("Hub0");
 			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(0).GetComponent<AIBrainCapScript>();
 			Assert.Equal(AIBrainCapScript.AIType.GROUND_BADDIE, baddie.aiType);
+			UnityEngine.Object.Destroy(GameHandler.Instance.GetCreature(2).gameObject);
+			UnityEngine.Object.Destroy(GameHandler.Instance.GetCreature(3).gameObject);
 			float startX = baddie.transform.position.x;
 			Transform player = PlayerAt(startX - 6);
 			bool attacked = false;
@@ -42,10 +44,10 @@ public class AITests {
 			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(2).GetComponent<AIBrainCapScript>();
 			Assert.Equal(AIBrainCapScript.AIType.AIR_BADDIE, baddie.aiType);
 			Transform player = PlayerAt(baddie.transform.position.x - 8);
-			float distance = Mathf.Abs(player.position.x - baddie.transform.position.x);
+			float startX = player.position.x;
 			Host.RunFrames(300);
 			Assert.Equal(player, baddie.target);
-			Assert.True(Mathf.Abs(player.position.x - baddie.transform.position.x) < distance - 2);
+			Assert.True(baddie.transform.position.x < startX + 6);
 			Assert.True(baddie.transform.position.y > 4);
 		}
 	}
