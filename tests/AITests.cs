@@ -38,17 +38,19 @@ public class AITests {
 	}
 
 	[Fact]
-	public void AnAirBaddieFliesTowardItsTarget() {
+	public void AnAirBaddieShootsAPlayerOnTheGroundFromTheAir() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Lvl0Stage0");
 			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(3).GetComponent<AIBrainCapScript>();
 			Assert.Equal(AIBrainCapScript.AIType.AIR_BADDIE, baddie.aiType);
-			Transform player = PlayerAt(baddie.transform.position.x - 8);
-			float distance = Mathf.Abs(player.position.x - baddie.transform.position.x);
-			Host.RunFrames(300);
+			GameHandler.Instance.GetCreature(4).dynamic.Die();
+			GameHandler.Instance.GetCreature(1).dynamic.Die();
+			GameHandler.Instance.GetCreature(0).dynamic.Die();
+			Transform player = PlayerAt(baddie.transform.position.x - 6);
+			Host.RunFrames(600);
 			Assert.Equal(player, baddie.target);
-			Assert.True(Mathf.Abs(player.position.x - baddie.transform.position.x) < distance - 2);
 			Assert.True(baddie.transform.position.y > 4);
+			Assert.True(player.GetComponent<DynamicObject>().GetDamage() > 0);
 		}
 	}
 

@@ -63,7 +63,11 @@ public class MiniBossAI : AI
             }
             else
             {
-                brainCap.ActivateAbility(brainCap.PickAbility(BaseAbility.AIUsage.Use.ATTACK, AIBrainCapScript.AllowAbility.ONLY_NORMAL), BaseAbility.AIUsage.Use.ATTACK);
+                int num = brainCap.PickAbility(BaseAbility.AIUsage.Use.ATTACK, AIBrainCapScript.AllowAbility.ONLY_NORMAL);
+                if (num >= 0)
+                {
+                    brainCap.ActivateAbility(num, BaseAbility.AIUsage.Use.ATTACK);
+                }
                 StartTimer();
             }
         }
