@@ -13,7 +13,7 @@ public static partial class GamePrefabs {
 	public static GameObject tutorialTalker;
 	public static GameObject shopKeeper;
 	public static GameObject closedRoom;
-	public static Color32[] bossDoorColors = new Color32[7];
+	public static Color32[] bossDoorColors = new Color32[6];
 
 	// A sign: a text mesh under its root, as the shop's signs are read.
 	static GameObject Sign(string name, int texts) {
@@ -131,7 +131,7 @@ public static partial class GamePrefabs {
 		room.teleblockPos = new Vector2(12f, 2f);
 		room.spawnEffect = Effect("roomSpawn");
 
-		//the hub's boss doors: door i enters the fight of level i once the level is beaten or its boss met
+		//the hub's boss doors: door i enters the fight of level i once the level is beaten or its boss met; level 6's fights are Lvl6Fight0 and Lvl6Fight1 only
 		for (int i = 0; i < bossDoorColors.Length; i++) {
 			bossDoorColors[i] = new Color32(0, 50, (byte)(100 + i), 255);
 			DoorBlockDataScript bossDoor = Door("bossDoor" + i, bossDoorColors[i]);

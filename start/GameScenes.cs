@@ -28,7 +28,9 @@ public static partial class GameScenes {
 			names.Add("Lvl" + i + "Stage0");
 			names.Add("Lvl" + i + "Stage1");
 			names.Add("Lvl" + i + "Stage2");
-			names.Add("Lvl" + i + "Fight");
+			if (i < 6) {
+				names.Add("Lvl" + i + "Fight");
+			}
 		}
 		foreach (string arena in new string[] {"1", "9", "16", "Custom4"}) {
 			names.Add("battleArena" + arena);
