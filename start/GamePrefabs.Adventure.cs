@@ -106,9 +106,7 @@ public static partial class GamePrefabs {
 		BlockDataScript close = Block("closeBlock", new Color32(90, 90, 90, 255));
 		close.solid = true;
 		close.unbreakable = true;
-		AnimationClip activate = new AnimationClip();
-		activate.length = 0.3f;
-		Child(Graphic("closeBlockPiece"), close.prefab).AddComponent<Animation>().AddClip(activate, "activate");
+		Child(Graphic("closeBlockPiece"), close.prefab).AddComponent<Animation>().AddClip(AnimClip(0.3f), "activate");
 		BlockDataScript checkPoint = Block("checkPoint", new Color32(0, 0, 201, 255));
 		checkPoint.unbreakable = true;
 		checkPoint.canSeeThrough = true;

@@ -66,12 +66,10 @@ public static partial class GamePrefabs {
 		shield.usageAI.use[0] = BaseAbility.AIUsage.Use.DEFENCE;
 		shield.reflectTime = 0.15f;
 		shield.yOffset = 0.2f;
-		shield.shieldMat = new Material();
+		shield.shieldMat = new Material(Shader.Find("Transparent/Diffuse"));
 		shield.shieldMat.color = new Color(0.3f, 0.6f, 1f, 0.8f);
 		shield.shieldGraphic = Host.NewPrefab("shieldGraphic");
-		AnimationClip start = new AnimationClip();
-		start.length = 0.2f;
-		shield.shieldGraphic.AddComponent<Animation>().AddClip(start, "start");
+		shield.shieldGraphic.AddComponent<Animation>().AddClip(AnimClip(0.2f), "start");
 		Graphic("shieldBubble").transform.parent = shield.shieldGraphic.transform;
 		shield.shieldBreakEffect = Effect("shieldBreak");
 		shield.shieldBreakZapEffect = Effect("shieldZap");

@@ -57,7 +57,7 @@ public static partial class GamePrefabs {
 	}
 
 	static void BuildLevel() {
-		blankMat = new Material();
+		blankMat = new Material(Shader.Find("Diffuse"));
 		blankMat.name = "blank";
 
 		BlockDataScript empty = Block("empty", new Color32(255, 255, 255, 255));

@@ -8,7 +8,7 @@ public static partial class GamePrefabs {
 	public static GameObject bit;
 
 	static Material Mat(string name) {
-		Material mat = new Material();
+		Material mat = new Material(Shader.Find("Diffuse"));
 		mat.name = name;
 		return mat;
 	}

@@ -14,13 +14,18 @@ public static partial class GamePrefabs {
 		return Prefab(name, parent);
 	}
 
+	static AnimationClip AnimClip(float length) {
+		AnimationClip clip = new AnimationClip();
+		clip.SetCurve("", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0f, 0f, length, 0f));
+		return clip;
+	}
+
 	static AnimationScript.Anim Anim(string name, bool loop, float length) {
 		AnimationScript.Anim a = new AnimationScript.Anim();
 		a.name = name;
 		a.loop = loop;
-		a.clip = new AnimationClip();
+		a.clip = AnimClip(length);
 		a.clip.name = name;
-		a.clip.length = length;
 		a.actionAtEnd = loop ? AnimationScript.ActionAtEnd.none : AnimationScript.ActionAtEnd.returnToMotionBasedAnim;
 		return a;
 	}
@@ -118,7 +123,7 @@ public static partial class GamePrefabs {
 
 	static void BuildPlayer() {
 		foreach (string palette in gameHandler.GetComponent<GameHandler>().playerMats) {
-			Material mat = new Material();
+			Material mat = new Material(Shader.Find("Diffuse"));
 			mat.name = palette;
 			Host.RegisterResource("Parts/PartPalets/" + palette, mat);
 		}

@@ -142,11 +142,7 @@ public static partial class GamePrefabs {
 
 		splitCam = Host.NewPrefab("SplitCamera");
 		splitCam.AddComponent<Camera>();
-		musicTrack = new AudioClip();
-		musicTrack.name = "music";
-		musicTrack.length = 90f;
-		ambienceTrack = new AudioClip();
-		ambienceTrack.name = "ambience";
-		ambienceTrack.length = 30f;
+		musicTrack = AudioClip.Create("music", 90 * 44100, 1, 44100, false);
+		ambienceTrack = AudioClip.Create("ambience", 30 * 44100, 1, 44100, false);
 	}
 }

@@ -29,9 +29,26 @@ namespace UnityEngine {
 		}
 	}
 
+	public class AnimationCurve {
+		internal float endTime;
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) {
+			AnimationCurve curve = new AnimationCurve();
+			curve.endTime = timeEnd;
+			return curve;
+		}
+	}
+
+	// A clip lasts until the last key of its curves; nothing is animated.
 	public class AnimationClip : Object {
-		public float length;
+		float curvesEnd;
 		public WrapMode wrapMode;
+
+		public float length { get { return curvesEnd; } }
+
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) {
+			curvesEnd = Math.Max(curvesEnd, curve.endTime);
+		}
 	}
 
 	public class AnimationState : TrackedReference {

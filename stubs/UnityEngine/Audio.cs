@@ -1,7 +1,19 @@
 // Stand-in for the Unity engine: audio sources and clips (plain state, no sound is made).
 namespace UnityEngine {
 	public class AudioClip : Object {
-		public float length;
+		float seconds;
+
+		AudioClip() {
+		}
+
+		public float length { get { return seconds; } }
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) {
+			AudioClip clip = new AudioClip();
+			clip.name = name;
+			clip.seconds = (float)lengthSamples / frequency;
+			return clip;
+		}
 	}
 
 	public class AudioSource : Behaviour {

@@ -75,12 +75,21 @@ namespace UnityEngine {
 		}
 	}
 
+	public class Shader : Object {
+		public static Shader Find(string name) {
+			Shader shader = new Shader();
+			shader.name = name;
+			return shader;
+		}
+	}
+
 	public class Material : Object {
 		public Color color = Color.white;
 		public Texture mainTexture;
 		internal Renderer owner;
 
-		public Material() {
+		// Nothing is drawn, so the shader is not kept.
+		public Material(Shader shader) {
 		}
 
 		public Material(Material source) {
