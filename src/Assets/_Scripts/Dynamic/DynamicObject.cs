@@ -119,9 +119,10 @@ public class DynamicObject : MonoBehaviour {
     }
 
     public System.Collections.IEnumerator RemoveHitterAfter(int num, float after) {
+        GameObject hitter = isBeingHitBy[num];
         yield return new WaitForSeconds(after);
-        if (isBeingHitBy.Length > num) {
-		    ArrayUtilities.RemoveFromGameObjectArray(isBeingHitBy[num], ref isBeingHitBy);
+        if (ArrayUtilities.GameObjectArrayContains(hitter, ref isBeingHitBy)) {
+		    ArrayUtilities.RemoveFromGameObjectArray(hitter, ref isBeingHitBy);
         }
     }
 

@@ -62,12 +62,19 @@ public class ArrayUtilities : MonoBehaviour {
 			return -1;
 		}
 		
+		bool found = false;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if(array[i] == item)
 			{
 				array[i] = null;
+				found = true;
 			}
+		}
+		
+		if(!found)
+		{
+			return -1;
 		}
 		
 		if(array.Length <= 1)
@@ -178,12 +185,19 @@ public class ArrayUtilities : MonoBehaviour {
 			return;
 		}
 		
+		bool found = false;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if(array[i] == item)
 			{
 				array[i] = null;
+				found = true;
 			}
+		}
+		
+		if(!found)
+		{
+			return;
 		}
 		
 		if(array.Length <= 1)
@@ -268,12 +282,19 @@ public class ArrayUtilities : MonoBehaviour {
 			return;
 		}
 		
+		bool found = false;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if(array[i] == item)
 			{
 				array[i] = Vector2.one * float.Epsilon;
+				found = true;
 			}
+		}
+		
+		if(!found)
+		{
+			return;
 		}
 		
 		if(array.Length <= 1)
@@ -286,7 +307,7 @@ public class ArrayUtilities : MonoBehaviour {
 		Vector2[] newArray = new Vector2[array.Length -1]; 
 		for (int i = 0; i < array.Length; i++)
 		{
-			if(array[i] != Vector2.one * float.Epsilon)
+			if(!array[i].Equals(Vector2.one * float.Epsilon))
 			{
 				newArray[j] = array[i];
 				j ++;
@@ -350,12 +371,19 @@ public class ArrayUtilities : MonoBehaviour {
 			return;
 		}
 
+		bool found = false;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if(array[i] == item)
 			{
 				array[i] = null;
+				found = true;
 			}
+		}
+
+		if(!found)
+		{
+			return;
 		}
 
 		if(array.Length <= 1)
@@ -459,12 +487,19 @@ public class ArrayUtilities : MonoBehaviour {
 			return ;
 		}
 		
+		bool found = false;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if(array[i] == item)
 			{
 				array[i] = null;
+				found = true;
 			}
+		}
+		
+		if(!found)
+		{
+			return ;
 		}
 		
 		if(array.Length <= 1)
@@ -530,12 +565,19 @@ public class ArrayUtilities : MonoBehaviour {
 			return ;
 		}
 		
+		bool found = false;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if(array[i] == item)
 			{
 				array[i] = null;
+				found = true;
 			}
+		}
+		
+		if(!found)
+		{
+			return ;
 		}
 		
 		if(array.Length <= 1)
@@ -599,12 +641,19 @@ public class ArrayUtilities : MonoBehaviour {
 			return ;
 		}
 		
+		bool found = false;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if(array[i] == item)
 			{
 				array[i] = null;
+				found = true;
 			}
+		}
+		
+		if(!found)
+		{
+			return ;
 		}
 		
 		if(array.Length <= 1)
