@@ -38,7 +38,7 @@ public class AITests {
 	}
 
 	[Fact]
-	public void AnAirBaddieShootsAPlayerOnTheGroundFromTheAir() {
+	public void AnAirBaddieShootsAPlayerOnTheGroundFromTheAirAndRisesAgainWhenLow() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Lvl0Stage0");
 			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(3).GetComponent<AIBrainCapScript>();
@@ -51,6 +51,11 @@ public class AITests {
 			Assert.Equal(player, baddie.target);
 			Assert.True(baddie.transform.position.y > 4);
 			Assert.True(player.GetComponent<DynamicObject>().GetDamage() > 0);
+
+			// brought low while it aims or waits, it steers only up, with no sideways input
+			baddie.transform.position = new Vector3(baddie.transform.position.x, 3f, 0);
+			Host.RunFrames(60);
+			Assert.True(baddie.transform.position.y > 4);
 		}
 	}
 

@@ -104,6 +104,21 @@ public class CombatTests {
 	}
 
 	[Fact]
+	public void AStunnedPlayerBouncingOffAWallFacesTheWayItIsSteered() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			MotionScript motion = Player(36f).GetComponent<MotionScript>();
+			motion.GetComponent<ControlScript>().GiveHitStun(1f);
+			motion.SetVelocity(new Vector3(27f, 0, 0));
+			Host.SetKey(KeyCode.LeftArrow, true);
+			Host.RunFrames(10);
+			Host.SetKey(KeyCode.LeftArrow, false);
+			Assert.True(motion.GetVelocity().x < 0);
+			Assert.Equal(-1f, motion.GetFaceDirection().x);
+		}
+	}
+
+	[Fact]
 	public void APlayerWithNoLivesLeftGetsTheGameOverMenu() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Hub0");

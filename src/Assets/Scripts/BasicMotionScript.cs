@@ -220,6 +220,7 @@ public class BasicMotionScript : MonoBehaviour
             if ((moveDirection.x > 0 && velocity.x > maxWalkSpeed) || moveDirection.x < 0 && velocity.x < -maxWalkSpeed)
             {
                 Deaccelerate();
+                Accelerate(0);
             }
             else
             {
@@ -229,6 +230,7 @@ public class BasicMotionScript : MonoBehaviour
         else
         {
             Deaccelerate();
+            Accelerate(0);
         }
             
         if(m.canFly)

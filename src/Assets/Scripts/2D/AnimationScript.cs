@@ -261,7 +261,7 @@ public class AnimationScript : MonoBehaviour
 
             if (tf.localPosition != standardLocalPos + targetPosOffset)
             {
-                tf.parent.localPosition = Vector3.Lerp(lastPos, standardLocalPos + targetPosOffset, posSpeed * timeSincePosStart);
+                tf.localPosition = Vector3.Lerp(lastPos, standardLocalPos + targetPosOffset, posSpeed * timeSincePosStart);
                 timeSincePosStart += Time.deltaTime;
             }
         }
@@ -443,7 +443,7 @@ public class AnimationScript : MonoBehaviour
     {
         targetPosOffset = setTargetPosOffset;
         posSpeed = setSpeed;
-        lastPos = transform.parent.localPosition;
+        lastPos = transform.localPosition;
         timeSincePosStart = 0;
     }
 

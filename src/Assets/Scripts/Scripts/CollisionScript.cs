@@ -254,7 +254,7 @@ public class CollisionScript : BasicMotionScript {
 					velocity=oneValidInput.normalized*velocity.magnitude*bouncyness;
 
 					if(velocity.x!=0f)
-						faceDirection.x=velocity.x > 0? 1 : 0;
+						faceDirection.x=velocity.x > 0? 1 : -1;
 				}else if(dir==MainDirection.LEFT || dir==MainDirection.RIGHT){ //will bounce backwards
 					velocity.x*=-bouncyness;
 					faceDirection.x*= -1;
