@@ -321,6 +321,10 @@ public class CreatureScript : MonoBehaviour
 		//Set build special abilities
 		for (int i=0; i<4; i++)
 		{
+			FreeSASlot(i);
+		}
+		for (int i=0; i<4; i++)
+		{
 			if (build.slotSpecialAbility[i] == "") continue;
 			
 			for (int j=0; j<abilities.Count; j++)
@@ -500,9 +504,7 @@ public class CreatureScript : MonoBehaviour
 	
 	public IEnumerator ReturnToOriginalMat (float after)
 	{
-		yield return new WaitForEndOfFrame ();
-		yield return new WaitForEndOfFrame ();
-		yield return new WaitForEndOfFrame ();
+		yield return new WaitForSeconds (after);
 
 		for (int i = 0; i < partSpots.Length; i++)
 		{
