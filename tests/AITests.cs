@@ -55,6 +55,19 @@ public class AITests {
 	}
 
 	[Fact]
+	public void AnAimedAbilityUsedToReturnToTheStageAimsAtTheStageNotTheTarget() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Lvl0Stage0");
+			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(3).GetComponent<AIBrainCapScript>();
+			baddie.GetAbility(0).usageAI.use = new BaseAbility.AIUsage.Use[] {BaseAbility.AIUsage.Use.ATTACK, BaseAbility.AIUsage.Use.RETURN_TO_STAGE};
+			// the middle of the stage is to the left, the player to the right
+			baddie.target = PlayerAt(baddie.transform.position.x + 6);
+			baddie.ActivateAbility(0, BaseAbility.AIUsage.Use.RETURN_TO_STAGE);
+			Assert.True(baddie.GetMoveAxisBypass().x < 0f);
+		}
+	}
+
+	[Fact]
 	public void TheLobbysFighterAttacksKeepsItsSpacingAndDefends() {
 		using (GameRun game = new GameRun()) {
 			game.Start("BattleLobby");

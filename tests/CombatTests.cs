@@ -44,6 +44,37 @@ public class CombatTests {
 	}
 
 	[Fact]
+	public void APermanentHitBoxHurtsAnEnemy() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			AtkStringAbilityScript punches = (AtkStringAbilityScript)Player(30f).GetComponent<CreatureScript>().Ability(0);
+			punches.atkString[0].hitBoxes[0].hitBox.GetComponent<HitBoxScript>().duration = -1f;
+			DynamicObject enemy = Creature(31.2f, Faction.ENEMIES);
+			game.Press(KeyCode.X);
+			Host.RunFrames(30);
+			Assert.Equal(5f, enemy.GetDamage());
+		}
+	}
+
+	[Fact]
+	public void AStringThatLowersGroundFrictionGivesItBackAfterItsSecondAttack() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			MotionScript motion = Player(30f).GetComponent<MotionScript>();
+			AtkStringAbilityScript punches = (AtkStringAbilityScript)motion.GetComponent<CreatureScript>().Ability(0);
+			punches.reduceGroundFriction = true;
+			float friction = motion.m.groundFriction;
+			game.Press(KeyCode.X);
+			Host.RunFrames(12);
+			game.Press(KeyCode.X);
+			Assert.Equal(friction * 0.3f, motion.m.groundFriction, 3);
+			Host.RunFrames(60);
+			Assert.False(punches.isBeingUsed);
+			Assert.Equal(friction, motion.m.groundFriction);
+		}
+	}
+
+	[Fact]
 	public void AShieldTakesTheHitInstead() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Hub0");
@@ -127,6 +158,42 @@ public class CombatTests {
 			Host.RunFrames(20);
 			Host.SetKey(KeyCode.RightArrow, false);
 			Assert.True(player.transform.position.x > 28f);
+		}
+	}
+
+	[Fact]
+	public void ADashWithAPlainStartEffectDashesIntoAnEnemyAndHoldsForTheHitlag() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			GameObject player = Player(22f);
+			GamePrefabs.dash.startEffect = GamePrefabs.hitEffect;
+			Give(player, GamePrefabs.dash, 2);
+			DynamicObject enemy = Creature(25f, Faction.ENEMIES);
+			Host.SetKey(KeyCode.RightArrow, true);
+			Host.TapKey(KeyCode.C);
+			for (int i = 0; i < 30 && enemy.GetDamage() == 0f; i++) {
+				Host.RunFrame();
+			}
+			float x = player.transform.position.x;
+			Host.RunFrames(3);
+			Host.SetKey(KeyCode.RightArrow, false);
+			Assert.Equal(6f, enemy.GetDamage());
+			Assert.Equal(x, player.transform.position.x);
+		}
+	}
+
+	[Fact]
+	public void AGunShotWithOnlyThePlainSparkHurtsAndPushesTheEnemyOnce() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			CreatureScript creature = Player(30f).GetComponent<CreatureScript>();
+			GamePrefabs.gun.moves[0].hitBoxes[0].hitBox.GetComponent<GunShotScript>().bulletHitSpark = GamePrefabs.hitEffect;
+			((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Parts/BodyParts/gunArm"))).GetComponent<BodyPartScript>().AttachWithSA(creature, 3);
+			DynamicObject enemy = Creature(33f, Faction.ENEMIES);
+			game.Press(KeyCode.C);
+			Host.RunFrames(30);
+			Assert.Equal(4f, enemy.GetDamage());
+			Assert.True(enemy.transform.position.x > 33.4f);
 		}
 	}
 

@@ -229,8 +229,9 @@ public class AtkStringAbilityScript : BaseAbility
 				
 				if (reduceGroundFriction)
 				{
-					oldFriction = motion.m.groundFriction;
-					motion.m.groundFriction *= 0.3f;
+					if (stringNum == 0)
+						oldFriction = motion.m.groundFriction;
+					motion.m.groundFriction = oldFriction * 0.3f;
 				}
 			
 				nowAtStringNum++;

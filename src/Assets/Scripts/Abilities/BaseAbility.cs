@@ -423,12 +423,12 @@ public class BaseAbility : MonoBehaviour
 						dir = dir.normalized;
 
 						{
-								if (usageAI.usedFor == AIUsage.Use.ESCAPE)
+								if (forThis == AIUsage.Use.ESCAPE)
 								{
 										dir = (motion.tf.position - ai.target.position).normalized;
 								}
 								else
-								if (usageAI.usedFor == AIUsage.Use.RETURN_TO_STAGE)
+								if (forThis == AIUsage.Use.RETURN_TO_STAGE)
 								{
 									if (ai.stayAliveAdvice != Vector2.zero)
 									{
@@ -450,7 +450,7 @@ public class BaseAbility : MonoBehaviour
 									}
 								}
 								else
-								if (usageAI.usedFor == AIUsage.Use.CLIMB)
+								if (forThis == AIUsage.Use.CLIMB)
 								{
 										dir = Vector3.up;
 								}

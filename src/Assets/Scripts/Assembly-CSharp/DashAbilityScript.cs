@@ -240,7 +240,7 @@ public class DashAbilityScript : BaseAbility
 		if (this.startEffect != null)
 		{
 			GameObject effect = (GameObject)UnityEngine.Object.Instantiate(this.startEffect, new Vector3(base.transform.position.x, base.transform.position.y, 0f), this.startEffect.transform.localRotation);
-			if (effect.GetComponent<EffectHolderScript>().attach)
+			if (effect.GetComponent<EffectHolderScript>() == null || effect.GetComponent<EffectHolderScript>().attach)
 			{
 				effect.transform.parent = base.transform;
 			}
@@ -603,7 +603,10 @@ public class DashAbilityScript : BaseAbility
 			this.pausedFor = duration;
 			foreach (Transform t in base.transform)
 			{
-				t.GetComponent<HitBoxScript>().pausedFor = this.pausedFor;
+				if (t.GetComponent<HitBoxScript>() != null)
+				{
+					t.GetComponent<HitBoxScript>().pausedFor = this.pausedFor;
+				}
 			}
 		}
 	}

@@ -74,7 +74,7 @@ public class GunShotScript : BaseHit
 	
 	protected override void CreateEffect (Vector3 hitPosition)
 	{
-		if (bulletHitSpark != null) {	
+		if (bulletHitSparkMegac != null) {	
 			GameObject spark = (GameObject)Instantiate (bulletHitSparkMegac, hitPos, Quaternion.LookRotation (shotDirection));
 			spark.transform.rotation = Quaternion.Euler (spark.transform.rotation.eulerAngles.x, spark.transform.rotation.eulerAngles.y, Random.Range (0, 360));
 		}

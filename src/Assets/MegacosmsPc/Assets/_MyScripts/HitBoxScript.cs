@@ -193,15 +193,12 @@ public class HitBoxScript : BaseHit
 		
 		HitLvlCheck ();
 		
-		if (duration < 0) {
-			return;
-		}
 		if (pausedFor > 0) {
 			pausedFor -= Time.deltaTime;
 		} else {
 			
 			lifeTime += Time.deltaTime;
-			if (lifeTime >= duration) {
+			if (duration >= 0 && lifeTime >= duration) {
 				End ();
 			}
 		}

@@ -29,7 +29,7 @@ public class InventoryAbilityScript : InventoryBreakIntoBitsScript
         if (!wb)
         {
             PickUpScript pu = c.gameObject.GetComponent<PickUpScript>();
-            if (!pu.canPickUp || pu.floatyPickUp != null) return;
+            if (!pu || !pu.canPickUp || pu.floatyPickUp != null) return;
             pu.SetFloatyPickUp(motion.tf);
         }
         else
