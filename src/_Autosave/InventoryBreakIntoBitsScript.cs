@@ -11,7 +11,7 @@ public class InventoryBreakIntoBitsScript : InventoryAbilitiesScript {
 		ReCheckDifferentItems();
 		
 		if (differentItems.Length > 0) {
-			float spacing = 360 / differentItems.Length;
+			float spacing = 360f / differentItems.Length;
 			for (int i = 0; i < differentItems.Length; i++) {
 		
 				float pos = 90 + (spacing*i);
@@ -30,7 +30,7 @@ public class InventoryBreakIntoBitsScript : InventoryAbilitiesScript {
 	}
 	
 	public void RotInventory () {
-		float spacing = 360 / differentItems.Length;
+		float spacing = 360f / differentItems.Length;
 		if (preInput.x == 0) {
 			if (input.x > 0.3f) {
 				targetRot += spacing;
@@ -72,7 +72,7 @@ public class InventoryBreakIntoBitsScript : InventoryAbilitiesScript {
 	}
 	
 	protected override void HandleBreakGUI () {
-		float spacing = 360 / differentItems.Length;
+		float spacing = 360f / differentItems.Length;
 		float targetPos = 90;
 		RotInventory();
 		itemSelected = -1;

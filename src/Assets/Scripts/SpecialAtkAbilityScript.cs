@@ -211,7 +211,11 @@ public class SpecialAtkAbilityScript : BaseAbility {
     public virtual void CreateCreatureSpawner(int move, int num)
     {
 		HitBoxCreationSettings moveScript = moves[move].hitBoxes[num];
-		Vector3 pos = this.transform.position + (Vector3)moveScript.offset;
+		Vector3 effectOffset = (Vector3)moveScript.offset;
+		if(motion.faceDirection.x<0){
+			effectOffset.x*=-1;
+		}
+		Vector3 pos = this.transform.position + effectOffset;
 
         if (!LevelScript.Instance.IsLegal((int)(pos.x+0.5f), (int)(pos.y+0.5f)) || LevelScript.Instance.GetSolidBlock((int)(pos.x + 0.5f), (int)(pos.y + 0.5f)))
         {
@@ -241,7 +245,7 @@ public class SpecialAtkAbilityScript : BaseAbility {
 		hbs.fromAbility=this;
 		hbs.faction = owner.GetComponent<DynamicObject>().GetFaction();
 		
-		create.transform.parent=owner.transform;
+		create.transform.parent=transform;
 		
 		
 		
@@ -252,8 +256,8 @@ public class SpecialAtkAbilityScript : BaseAbility {
 			
 			if(direction.x<0){
 				t.localScale=new Vector3(t.localScale.x*-1, t.localScale.y, t.localScale.z);
+				t.localPosition = new Vector3(t.localPosition.x*-1, t.localPosition.y, t.localPosition.z);
 			}
-			t.localPosition = new Vector3(t.localPosition.x*-1, t.localPosition.y, t.localPosition.z);
 		}
 		
 		
@@ -349,7 +353,9 @@ public class SpecialAtkAbilityScript : BaseAbility {
 
             foreach (Transform o in transform)
             {
-			    o.GetComponent<HitBoxScript>().duration+=pausedFor;
+			    if(o.GetComponent<HitBoxScript>()!=null){
+				    o.GetComponent<HitBoxScript>().duration+=pausedFor;
+			    }
             }
 			
 		}

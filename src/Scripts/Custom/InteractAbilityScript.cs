@@ -10,7 +10,10 @@ public class InteractAbilityScript : BaseAbility {
 
 	public override void UpdateAbility () {
 		if(!isBeingUsed) {
-			if(!ctrl.IsInputClosed()) {
+			if(cooldownCountdown > 0) {
+				cooldownCountdown -= Time.deltaTime;
+			}
+			if(!ctrl.IsInputClosed() && cooldownCountdown <= 0) {
 				CheckForBlocks();
 			}
 		} else {

@@ -87,7 +87,7 @@ public class MiniBossRollAbilityScript : BaseAbility {
 			}
 			motion.SetVelocity(brakeSpeed * direction);
 			motion.anim.PlayAbilityAnim(brakeAnimName);
-			stateTimer = motion.anim.animation["brakeRoll"].length;
+			stateTimer = motion.anim.animation[brakeAnimName].length;
 		}
 		
 		state = s;
@@ -98,7 +98,7 @@ public class MiniBossRollAbilityScript : BaseAbility {
 	private void Roll() {
 		motion.SetAllowAcc(true);
 		motion.SetAllowDeAcc(false);
-		motion.SetVelocityX(30 * direction.x);
+		motion.SetVelocityX(speed * direction.x);
 		hitBoxTimer += Time.deltaTime;
 		if(hitBoxTimer >= hitBoxInterval) {
 			CreateHitBox();

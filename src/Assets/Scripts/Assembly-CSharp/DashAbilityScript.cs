@@ -410,7 +410,7 @@ public class DashAbilityScript : BaseAbility
 			case DashAbilityScript.IntervalEffect.EffectCreation.ROTATION_ALIGNED_ATTACHED:
 				effectObj = (GameObject)UnityEngine.Object.Instantiate(this.intervalEffects[num].effect, this.motion.tf.position + this.intervalEffects[num].effect.transform.localPosition, this.motion.anim.GetRotation());
 				effectObj.transform.parent = this.motion.anim.tf;
-				effectObj.transform.localRotation = Quaternion.Euler(new Vector3(effectObj.transform.localRotation.x, (float)UnityEngine.Random.Range(0, 360), effectObj.transform.localRotation.z));
+				effectObj.transform.localRotation = Quaternion.Euler(new Vector3(effectObj.transform.localRotation.eulerAngles.x, (float)UnityEngine.Random.Range(0, 360), effectObj.transform.localRotation.eulerAngles.z));
 				break;
 			}
 			ArrayUtilities.AddToGameObjectArray(effectObj, ref this.intervalEffectObj);
@@ -534,6 +534,7 @@ public class DashAbilityScript : BaseAbility
 		{
 			this.motion.m.maxFallingSpeed = this.originalFallSpeed;
 		}
+		this.motion.createLandEffects = true;
 		this.state = DashAbilityScript.State.NONE;
 		if (this.intervalEffectObj != null)
 		{

@@ -31,6 +31,8 @@ public class EffectHolderScript : MonoBehaviour
 
 	public EffectSettings[] effects;
 
+	private int createdEffects;
+
 	private void Start()
 	{
 		for (int i = 0; i < effects.Length; i++)
@@ -57,6 +59,7 @@ public class EffectHolderScript : MonoBehaviour
 
 	public void CreateEffect(int num, Vector3 inScale)
 	{
+		createdEffects++;
 		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(effects[num].prefab, base.transform.position + effects[num].offset, base.transform.rotation);
 		if (effects[num].attach)
 		{
@@ -71,7 +74,7 @@ public class EffectHolderScript : MonoBehaviour
 			createNextAfterDuration = true;
 		}
 		effectScript.Init(this, num, createNextAfterDuration, effects[num].randomRot, effects[num].nodes);
-		if (num + 1 == effects.Length && (base.audio == null || !base.audio.isPlaying))
+		if (createdEffects == effects.Length && (base.audio == null || !base.audio.isPlaying))
 		{
 			UnityEngine.Object.Destroy(base.gameObject);
 		}

@@ -89,7 +89,7 @@ public class InventoryAbilityScript : InventoryBreakIntoBitsScript
         if (differentItems.Length > 0 && actionSelected == 0) // if inventory is not empty and selecting item GUI
         {
             // create box part spots
-            float a = 360 / differentItems.Length;
+            float a = 360f / differentItems.Length;
             float b = 90;
             RotInventory();
             itemSelected = -1;
