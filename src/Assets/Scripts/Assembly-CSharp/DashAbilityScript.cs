@@ -240,7 +240,7 @@ public class DashAbilityScript : BaseAbility
 		if (this.startEffect != null)
 		{
 			GameObject effect = (GameObject)UnityEngine.Object.Instantiate(this.startEffect, new Vector3(base.transform.position.x, base.transform.position.y, 0f), this.startEffect.transform.localRotation);
-			if (effect.GetComponent<EffectHolderScript>().attach)
+			if (effect.GetComponent<EffectHolderScript>() == null || effect.GetComponent<EffectHolderScript>().attach)
 			{
 				effect.transform.parent = base.transform;
 			}
@@ -410,7 +410,7 @@ public class DashAbilityScript : BaseAbility
 			case DashAbilityScript.IntervalEffect.EffectCreation.ROTATION_ALIGNED_ATTACHED:
 				effectObj = (GameObject)UnityEngine.Object.Instantiate(this.intervalEffects[num].effect, this.motion.tf.position + this.intervalEffects[num].effect.transform.localPosition, this.motion.anim.GetRotation());
 				effectObj.transform.parent = this.motion.anim.tf;
-				effectObj.transform.localRotation = Quaternion.Euler(new Vector3(effectObj.transform.localRotation.x, (float)UnityEngine.Random.Range(0, 360), effectObj.transform.localRotation.z));
+				effectObj.transform.localRotation = Quaternion.Euler(new Vector3(effectObj.transform.localRotation.eulerAngles.x, (float)UnityEngine.Random.Range(0, 360), effectObj.transform.localRotation.eulerAngles.z));
 				break;
 			}
 			ArrayUtilities.AddToGameObjectArray(effectObj, ref this.intervalEffectObj);
@@ -534,6 +534,7 @@ public class DashAbilityScript : BaseAbility
 		{
 			this.motion.m.maxFallingSpeed = this.originalFallSpeed;
 		}
+		this.motion.createLandEffects = true;
 		this.state = DashAbilityScript.State.NONE;
 		if (this.intervalEffectObj != null)
 		{
@@ -603,7 +604,10 @@ public class DashAbilityScript : BaseAbility
 			this.pausedFor = duration;
 			foreach (Transform t in base.transform)
 			{
-				t.GetComponent<HitBoxScript>().pausedFor = this.pausedFor;
+				if (t.GetComponent<HitBoxScript>() != null)
+				{
+					t.GetComponent<HitBoxScript>().pausedFor = this.pausedFor;
+				}
 			}
 		}
 	}
