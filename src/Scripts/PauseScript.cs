@@ -27,7 +27,11 @@ public class PauseScript : MonoBehaviour
             {
                 if (Controls.GetNewButton(i, Button.pause) || Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.F1))
                 {
-                    Object.Instantiate(this.pauseMenuPrefab);
+                    PauseMenuScript component = ((GameObject)Object.Instantiate(this.pauseMenuPrefab)).GetComponent<PauseMenuScript>();
+                    if (component)
+                    {
+                        component.Activate(this, false);
+                    }
                     this.StartPause();
                     return;
                 }

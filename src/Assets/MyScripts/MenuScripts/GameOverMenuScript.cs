@@ -26,6 +26,8 @@ public class GameOverMenuScript : GUILayoutMenuScript {
 	}
 
 	protected override void DoAction(string action) {
+		if (actionDecided)
+			return;
 		base.DoAction (action);
 		switch (action) {
 		case "play again!":
