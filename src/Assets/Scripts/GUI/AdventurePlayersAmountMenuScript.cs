@@ -10,6 +10,8 @@ public class AdventurePlayersAmountMenuScript : GUILayoutMenuScript
 	
 	protected override void DoAction( string action )
 	{
+		if( actionDecided )
+			return;
 		base.DoAction( action );
 
 		GameHandler gameHandler = GameHandler.Instance;

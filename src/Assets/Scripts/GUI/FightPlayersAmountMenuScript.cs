@@ -12,6 +12,8 @@ public class FightPlayersAmountMenuScript : GUILayoutMenuScript
 	
 	protected override void DoAction( string action )
 	{
+		if( actionDecided )
+			return;
 		base.DoAction( action );
 
 		GameHandler gameHandler = GameHandler.Instance;

@@ -13,6 +13,8 @@ public class RematchMenuScript : GUILayoutMenuScript {
 
 	protected override void DoAction(string action) {
 
+		if(actionDecided)
+			return;
 		base.DoAction(action);
 		switch(action) {
 			

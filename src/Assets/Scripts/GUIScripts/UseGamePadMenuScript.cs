@@ -17,6 +17,8 @@ public class UseGamePadMenuScript : GUILayoutMenuScript {
 
 	protected override void DoAction(string action) {
 
+		if(actionDecided)
+			return;
 		base.DoAction(action);
 		
 		switch(action) {
