@@ -181,7 +181,7 @@ public class MenuScript : MonoBehaviour
             }
         }
 
-        if (this.fades.Length <= 0)
+        if (this.fades.Length <= 0 || Event.current.type != EventType.Repaint)
         {
             return;
         }
@@ -245,6 +245,7 @@ public class MenuScript : MonoBehaviour
                 if (this.menu[this.atMenu].mb[i].rect.Contains(new Vector2(Input.mousePosition.x, Mathf.Abs(Input.mousePosition.y - (float)Screen.height))))
                 {
                     this.SetSelectedOption(i);
+                    break;
                 }
                 else if (this.menu[this.atMenu].mb[i].rect.Contains(new Vector2(this.preMouse.x, Mathf.Abs(this.preMouse.y - (float)Screen.height))))
                 {

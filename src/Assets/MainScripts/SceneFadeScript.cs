@@ -22,6 +22,9 @@ public class SceneFadeScript : MonoBehaviour {
 
 	void OnGUI () {
 
+		if (Event.current.type != EventType.Repaint) {
+			return;
+		}
 		if (state == State.FADE_IN) {
 			alphaFadeValue -= Mathf.Clamp01(Time.deltaTime / length);
 			if (alphaFadeValue <= 0) {

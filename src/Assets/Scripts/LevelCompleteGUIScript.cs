@@ -60,6 +60,7 @@ public class LevelCompleteGUIScript : OrthoGUIScript {
 			levelComplete.text="You've received a special part!";
 
 		}
+		levelCompleteShadow.text = levelComplete.text;
 
 		Time.timeScale=0;
 

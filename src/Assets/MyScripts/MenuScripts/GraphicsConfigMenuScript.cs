@@ -71,7 +71,7 @@ public class GraphicsConfigMenuScript : GUILayoutMenuScript {
 			if (Controls.GetNewButton(pl, Button.down) || Input.GetKeyDown(KeyCode.DownArrow))
 				return MoveSelection(2);
 			if (Controls.GetNewButton(pl, Button.up) || Input.GetKeyDown(KeyCode.UpArrow))
-				return MoveSelection(1);
+				return MoveSelection(-1);
         }
         else {
             return base.MoveWithControls(pl);
