@@ -38,6 +38,24 @@ public class AITests {
 	}
 
 	[Fact]
+	public void ABaddieStillCountsThePlayerWhenACreatureInItsSightIsDestroyed() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Lvl0Stage0");
+			AIBrainCapScript baddie = GameHandler.Instance.GetCreature(1).GetComponent<AIBrainCapScript>();
+			PlayerAt(baddie.transform.position.x - 6);
+			Host.RunFrames(5);
+			Assert.Equal(1, baddie.vision.HostileCreaturesInSight());
+			int inRange = baddie.vision.creaturesInRange.Length;
+			GameHandler.Instance.GetCreature(4).dynamic.Die();
+			for (int i = 0; i < 60 && baddie.vision.creaturesInRange.Length == inRange; i++) {
+				Host.RunFrame();
+			}
+			Assert.Equal(inRange - 1, baddie.vision.creaturesInRange.Length);
+			Assert.Equal(1, baddie.vision.HostileCreaturesInSight());
+		}
+	}
+
+	[Fact]
 	public void AnAirBaddieShootsAPlayerOnTheGroundFromTheAir() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Lvl0Stage0");
@@ -117,6 +135,20 @@ public class AITests {
 			AIBrainCapScript minion = GameHandler.Instance.GetCreature(1).GetComponent<AIBrainCapScript>();
 			Assert.Equal(boss.dynamic.GetFaction(), minion.dynamic.GetFaction());
 			Assert.IsType<GroundBaddieAI>(minion.GetAI());
+		}
+	}
+
+	[Fact]
+	public void TheFinalBossSetToDieUsesItsDeathAbility() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Lvl6Fight0");
+			AIBrainCapScript boss = GameHandler.Instance.GetCreature(0).GetComponent<AIBrainCapScript>();
+			Assert.Equal(AIBrainCapScript.AIType.FINALBOSS, boss.aiType);
+			GameHandler.Instance.GetPlayer(0).transform.position = boss.transform.position + Vector3.left * 8;
+			Host.RunFrames(60);
+			((FinalBossAI)boss.GetAI()).SetState(FinalBossAI.State.DIE, boss);
+			Host.RunFrames(120);
+			Assert.Equal(8, boss.dynamic.GetLives());
 		}
 	}
 

@@ -119,6 +119,7 @@ public class VisionScript : MonoBehaviour
 			if( creaturesInRange[i] == null )
 			{
 				RemoveCreature( creaturesInRange[i] );
+				i --;
 			}
 			//Else, see if it's in line of sight
 			else

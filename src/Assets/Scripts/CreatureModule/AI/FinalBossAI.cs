@@ -135,6 +135,7 @@ public class FinalBossAI : AI
                 break;
             case State.DIE:
                 MusicHandlerScript.Instance.MuteMusic(true);
+                stateTimer = 1;
                 break;
             case State.GETANGRY:
                 stateTimer = 1.0f;
