@@ -195,6 +195,7 @@ public class VisionScript : MonoBehaviour
 			if( creaturesInRange[i] == null )
 			{
 				Reevaluate();
+				i --;
 				continue;
 			}
 			//Else, see if it's in line of sight
@@ -234,7 +235,10 @@ public class VisionScript : MonoBehaviour
 				continue;
 			
 			if( creaturesInRange[i] == null )
+			{
 				Reevaluate();
+				i --;
+			}
 			else if( creaturesInRange[i].transform == creatureTransform )
 				return true;
 		}
@@ -286,6 +290,7 @@ public class VisionScript : MonoBehaviour
 			if( creaturesInRange[i] == null )
 			{
 				Reevaluate();
+				i --;
 				continue;
 			}
 			//Else, see if it's in line of sight

@@ -171,7 +171,7 @@ public class AIBrainCapScript : ControlScript
                 stayAliveAdvice = Vector2.zero;
             }
         }
-        if (Input.GetKeyDown(KeyCode.T))
+        if (Input.GetKeyDown(KeyCode.T) && ai != null)
         {
             ai.OnSafeHeight((int)tf.position.x, (int)tf.position.y, this);
         }
@@ -355,7 +355,7 @@ public class AIBrainCapScript : ControlScript
         {
             return -1;
         }
-        return situationalAbilities[(int)(Random.value * num)];
+        return situationalAbilities[Random.Range(0, num)];
     }
 
     public bool HasReturnToStageAbilityLeft()
@@ -579,12 +579,12 @@ public class AIBrainCapScript : ControlScript
 
     public void SetHoriAxis(float value)
     {
-        SetMoveAxis(new Vector2(value, GetMoveAxis().y));
+        SetMoveAxis(new Vector2(value, AIInputValue[(int)Button.up] - AIInputValue[(int)Button.down]));
     }
 
     public void SetVertAxis(float value)
     {
-        SetMoveAxis(new Vector2(GetMoveAxis().x, value));
+        SetMoveAxis(new Vector2(AIInputValue[(int)Button.right] - AIInputValue[(int)Button.left], value));
     }
 
 

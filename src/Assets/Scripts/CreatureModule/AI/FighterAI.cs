@@ -162,7 +162,7 @@ public class FighterAI : AI
             }
 
             //limit horizontal speed
-            if (brainCap.motion.GetVelocity().x > brainCap.motion.m.GetMaxMoveSpeed() + 8)
+            if (Mathf.Abs(brainCap.motion.GetVelocity().x) > brainCap.motion.m.GetMaxMoveSpeed() + 8)
             {
                 if (brainCap.tf.position.x > center)
                 {

@@ -47,7 +47,7 @@ public class FinalBossAI : AI
                 break;
             case State.CHASE:
                 if(brainCap.motion.LeftWallTouch() || brainCap.motion.RightWallTouch()) {
-                    brainCap.ActivateAbility(Random.Range(0, 1), BaseAbility.AIUsage.Use.ATTACK);
+                    brainCap.ActivateAbility(Random.Range(0, 2), BaseAbility.AIUsage.Use.ATTACK);
                 }
                 else {
                     if(brainCap.target.position.x > brainCap.tf.position.x) {

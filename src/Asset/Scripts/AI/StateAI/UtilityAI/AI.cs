@@ -85,10 +85,10 @@ public class AI
 	{
 		Vector2 start = new Vector2(m.tf.position.x, m.tf.position.y);
 		if(direction < 0 ){
-			start.x += m.b.extents.x; 
+			start.x -= m.b.extents.x; 
 		}else 
 		{
-			start.x -= m.b.extents.x; 
+			start.x += m.b.extents.x; 
 		}
 		
 		int x = (int)(start.x + 0.5f);
