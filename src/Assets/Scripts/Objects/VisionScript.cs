@@ -119,6 +119,7 @@ public class VisionScript : MonoBehaviour
 			if( creaturesInRange[i] == null )
 			{
 				RemoveCreature( creaturesInRange[i] );
+				i --;
 			}
 			//Else, see if it's in line of sight
 			else
@@ -194,6 +195,7 @@ public class VisionScript : MonoBehaviour
 			if( creaturesInRange[i] == null )
 			{
 				Reevaluate();
+				i --;
 				continue;
 			}
 			//Else, see if it's in line of sight
@@ -233,7 +235,10 @@ public class VisionScript : MonoBehaviour
 				continue;
 			
 			if( creaturesInRange[i] == null )
+			{
 				Reevaluate();
+				i --;
+			}
 			else if( creaturesInRange[i].transform == creatureTransform )
 				return true;
 		}
@@ -285,6 +290,7 @@ public class VisionScript : MonoBehaviour
 			if( creaturesInRange[i] == null )
 			{
 				Reevaluate();
+				i --;
 				continue;
 			}
 			//Else, see if it's in line of sight
