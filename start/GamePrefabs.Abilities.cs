@@ -140,7 +140,7 @@ public static partial class GamePrefabs {
 		enemy.partSpots[7].part = AbilityPart("wallShoulder", BoneType.SHOULDER, 19, wallSpray);
 
 		MiniBossRollAbilityScript roll = Special<MiniBossRollAbilityScript>("roll", 30f);
-		roll.speed = 20f;
+		roll.speed = 30f;
 		roll.brakeSpeed = 5f;
 		roll.preAnimName = "preRoll";
 		roll.animName = "roll";
