@@ -86,6 +86,24 @@ public class LevelTests {
 	}
 
 	[Fact]
+	public void ABackgroundImageWithColoursOfNoBlockIsDrawnAndThePlayersStart() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			Transform player = GameHandler.Instance.GetPlayer(0).transform;
+			player.position = new Vector3(30f, 2.3f, 0);
+			GameHandler.Instance.StartLevel(0);
+			for (int i = 0; i < 300 && Application.loadedLevelName != "Lvl0Stage0"; i++) {
+				Host.RunFrame();
+			}
+			// its starts and respawn point are colours of no block
+			LevelScript.Instance.sourceBG = (Texture2D)Resources.Load("Levels/Level");
+			Host.RunFrames(10);
+			Assert.True(LevelScript.Instance.transform.Find("blockBG3915") != null);
+			Assert.InRange(player.position.x, 3f, 6f);
+		}
+	}
+
+	[Fact]
 	public void APlayerWalksToTheWallAndJumpsBackOntoTheGround() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Hub0");

@@ -152,7 +152,11 @@ public class LevelScript : MonoBehaviour
                 for (y = 0; y < sizeX; y++)
                 {
                     Color32 c = pixels[(x*sizeX) + y];
-                    gridBG[x, y] = GetBlockFromColor(c);
+                    int specialBlockIndex = GetBlockFromColor(c);
+                    if (specialBlockIndex != -1)
+                    {
+                        gridBG[x, y] = specialBlockIndex;
+                    }
                 }
             }
             PrintLevelBG();//actually prints out the first version
