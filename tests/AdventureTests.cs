@@ -31,6 +31,18 @@ public class AdventureTests {
 	}
 
 	[Fact]
+	public void ABitThatBouncesOffTheGroundSlowsOnlyByTheAirUntilItLandsAgain() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			PickUpScript bit = ((GameObject)UnityEngine.Object.Instantiate(GamePrefabs.bit, new Vector3(26f, 8f, 0), Quaternion.identity)).GetComponent<PickUpScript>();
+			Host.RunFrame();
+			bit.SetVelocity(new Vector2(6f, 0f));
+			Host.RunFrames(120);
+			Assert.True(bit.transform.position.x > 30.5f);
+		}
+	}
+
+	[Fact]
 	public void ARoomClosesWhenAPlayerEntersAndOpensWhenItsWaveIsBeaten() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Lvl0Stage0");

@@ -318,6 +318,7 @@ public class PickUpScript : MonoBehaviour
 			return;
 		}
 
+		onGround = false;
 		int steps = (int)(move.magnitude+1);
 		Vector3 aStep = move/steps;
 		Vector3 step = aStep;
