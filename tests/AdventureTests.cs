@@ -91,6 +91,30 @@ public class AdventureTests {
 	}
 
 	[Fact]
+	public void WinningLevelSixsLastFightSavesTheProgressOnTheWayToTheCredits() {
+		using (GameRun game = new GameRun()) {
+			SaveScript.SaveGameProgress(6);
+			game.Start("Hub6");
+			GameHandler.Instance.StartLevel(6);
+			for (int i = 0; i < 3; i++) {
+				Host.RunFrames(120);
+				GameHandler.Instance.LoadNext();
+			}
+			Host.RunFrames(120);
+			Assert.Equal("Lvl6Fight1", Application.loadedLevelName);
+			GameHandler.Instance.DestroyAllCreaturesHostileToPlayers();
+			Host.RunFrames(60);
+			GameObject player = GameHandler.Instance.GetPlayer(0);
+			player.transform.position = new Vector3(75f, 17.3f, 0);
+			Host.RunFrames(10);
+			game.Press(KeyCode.UpArrow);
+			Host.RunFrames(120);
+			Assert.Equal("SubHubCredits", Application.loadedLevelName);
+			Assert.Equal(7, SaveScript.LoadGameProgress());
+		}
+	}
+
+	[Fact]
 	public void TalkingShowsTheDialogsLinesInTurn() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Hub0");

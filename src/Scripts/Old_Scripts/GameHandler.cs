@@ -1726,6 +1726,7 @@ public class GameHandler : MonoBehaviour
 					SaveScript.SaveResetInHubLocation(); //reset pos
 					SaveScript.SaveBossEncountered(false); //if atLevel == progress means currentBoss is corrolating to the progress level, therefore turn boss encountered off since the boss is now defeated
 				}
+				SaveScript.SaveGameProgress(gameProgress);
 				
 				levelProgress = LevelProgressState.HUB;
 				StartLoadScene("SubHubCredits", GameState.ADVENTURE);
