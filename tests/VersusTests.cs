@@ -104,6 +104,17 @@ public class VersusTests {
 	}
 
 	[Fact]
+	public void WhileAPlayerIsKnockedOutTheCameraKeepsTheOtherAtItsDefaultDistance() {
+		using (GameRun game = new GameRun()) {
+			StartMatch(game);
+			Player(1).Die();
+			Host.RunFrames(30);
+			Assert.True(Player(1).GetIsBuried());
+			Assert.Equal(Player(0).transform.position.z + CameraController.Instance.defaultDistance.z, Camera.main.transform.position.z, 1);
+		}
+	}
+
+	[Fact]
 	public void APlayerOutOfLivesLeavesTheOtherFirstAtTheCeremony() {
 		using (GameRun game = new GameRun()) {
 			StartMatch(game);

@@ -706,7 +706,7 @@ public class CameraController : MonoBehaviour {
 			downwardRot = closestDownwardRot;
 			cams[0].goalPos += defaultDistance;
 		}
-		if (largestDistance < minDistanceBetweenTargetsForCameraAdaption) {
+		else if (largestDistance < minDistanceBetweenTargetsForCameraAdaption) {
 			cams[0].goalPos.y += maxDistanceY;
 			downwardRot = closestDownwardRot;
 			cams[0].goalPos.z += minDistanceZ;
