@@ -63,6 +63,27 @@ public class AdventureTests {
 	}
 
 	[Fact]
+	public void ARoomWhoseLastWaveIsSmallerThanItsSpawnLocationsOpensWhenItIsBeaten() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			ClosedRoomTriggerScript room = GamePrefabs.closedRoom.GetComponent<ClosedRoomTriggerScript>();
+			room.creatureFamilies = new FamilyScript[] {room.creatureFamilies[0], room.creatureFamilies[0], room.creatureFamilies[0]};
+			GameHandler.Instance.StartLevel(0);
+			Host.RunFrames(120);
+			Assert.Equal("Lvl0Stage0", Application.loadedLevelName);
+			LevelScript lvl = LevelScript.Instance;
+			PlayerAt(28f);
+			Host.RunFrames(140);
+			Assert.True(lvl.GetSolidBlock(18, 2));
+			for (int i = 0; i < 20 && lvl.GetSolidBlock(18, 2); i++) {
+				GameHandler.Instance.DestroyAllCreaturesHostileToPlayers();
+				Host.RunFrames(60);
+			}
+			Assert.False(lvl.GetSolidBlock(18, 2));
+		}
+	}
+
+	[Fact]
 	public void BeatingAFightShowsTheLevelCompleteAndLeadsToTheNextHubWithTheProgressSaved() {
 		using (GameRun game = new GameRun()) {
 			SaveScript.SaveGameProgress(0);

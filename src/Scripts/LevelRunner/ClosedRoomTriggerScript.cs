@@ -131,7 +131,7 @@ public class ClosedRoomTriggerScript : MonoBehaviour {
 		
 		yield return new WaitForSeconds(.5f);
 		
-		for(int i = 0;i < spawnLocations.Length; i++)
+		for(int i = 0;i < spawnLocations.Length && atEnemies < creatureFamilies.Length; i++)
 		{
 			spawnedEnemies.Add(creatureFamilies[atEnemies].CreateMember(spawnLocations[i] + offset));
 			atEnemies++;
