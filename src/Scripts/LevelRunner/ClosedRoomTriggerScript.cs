@@ -89,7 +89,7 @@ public class ClosedRoomTriggerScript : MonoBehaviour {
 		{
 			GameHandler.Instance.PlayClip(Clip.TRIGGEREND);
 			MusicHandlerScript.Instance.StopTriggerFightMusic();
-			if(GameHandler.Instance.playersToSpawn > 0 && teleblockPos != Vector2.zero)
+			if(GameHandler.Instance.playersToSpawn > 1 && teleblockPos != Vector2.zero)
 			{
 				LevelScript.Instance.DestroyBlock((int)teleblockPos.x, (int)teleblockPos.y);
 			}
