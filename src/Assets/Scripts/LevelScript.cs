@@ -1106,7 +1106,7 @@ public class LevelScript : MonoBehaviour
             }
             rayInfo.hitPoint -= 0.5f * Vector2.one;
             
-            rayInfo.distance = (rayInfo.hitPoint - origin).magnitude;
+            rayInfo.distance = (rayInfo.hitPoint + 0.5f * Vector2.one - origin).magnitude;
             if (rayInfo.distance > maxDist)
             {
                 hit = 2;
@@ -1195,7 +1195,7 @@ public class LevelScript : MonoBehaviour
             rayInfo.hitBlockX = mapX;
             rayInfo.hitBlockY = mapY;
             rayInfo.hitPoint -= 0.5f * Vector2.one;
-            rayInfo.distance = (rayInfo.hitPoint - origin).magnitude;
+            rayInfo.distance = (rayInfo.hitPoint - origin2).magnitude;
             Vector2 fitPos;
             if (rayInfo.distance > maxDist)
             {
@@ -1321,7 +1321,7 @@ public class LevelScript : MonoBehaviour
             }
             rayInfo.hitPoint -= 0.5f * Vector2.one;
             
-            rayInfo.distance = (rayInfo.hitPoint - origin).magnitude;
+            rayInfo.distance = (rayInfo.hitPoint + 0.5f * Vector2.one - origin).magnitude;
             
             if (rayInfo.distance > maxDist)
             {
