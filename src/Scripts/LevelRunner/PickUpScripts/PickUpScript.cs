@@ -422,8 +422,8 @@ public class PickUpScript : MonoBehaviour
 					{
 						if(lvl.GetSolidBlock(lowBound, rightBound) || 
 							lvl.GetSolidBlock(highBound, rightBound) || 
-							(lvl.BlockIsPlatform(lowBound, rightBound) || 
-							 (lvl.BlockIsPlatform(highBound, rightBound) && pos.y-bounds.extents.y > rightBound+.5f)))
+							((lvl.BlockIsPlatform(lowBound, rightBound) || 
+							 lvl.BlockIsPlatform(highBound, rightBound)) && pos.y-bounds.extents.y > rightBound+.5f))
 						{
 							pos.y = rightBound + (bounds.extents.y+.5f) + .0001f;
 							step.y = 0f;
