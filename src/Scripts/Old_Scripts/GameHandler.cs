@@ -282,6 +282,10 @@ public class GameHandler : MonoBehaviour
 				currentEmail += emailFilter[i];
 			}
 		}
+		if (currentEmail.Contains("@"))
+		{
+			levels.Add(currentEmail);
+		}
 
 		currentEmail = string.Empty;
 		
