@@ -31,6 +31,18 @@ public class AdventureTests {
 	}
 
 	[Fact]
+	public void ABitThatBouncesOffTheGroundSlowsOnlyByTheAirUntilItLandsAgain() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			PickUpScript bit = ((GameObject)UnityEngine.Object.Instantiate(GamePrefabs.bit, new Vector3(26f, 8f, 0), Quaternion.identity)).GetComponent<PickUpScript>();
+			Host.RunFrame();
+			bit.SetVelocity(new Vector2(6f, 0f));
+			Host.RunFrames(120);
+			Assert.True(bit.transform.position.x > 30.5f);
+		}
+	}
+
+	[Fact]
 	public void ARoomClosesWhenAPlayerEntersAndOpensWhenItsWaveIsBeaten() {
 		using (GameRun game = new GameRun()) {
 			game.Start("Lvl0Stage0");
@@ -47,6 +59,27 @@ public class AdventureTests {
 			}
 			Assert.False(lvl.GetSolidBlock(18, 2));
 			Assert.True(lvl.GetBlockObject(26, 2) != null);
+		}
+	}
+
+	[Fact]
+	public void ARoomWhoseLastWaveIsSmallerThanItsSpawnLocationsOpensWhenItIsBeaten() {
+		using (GameRun game = new GameRun()) {
+			game.Start("Hub0");
+			ClosedRoomTriggerScript room = GamePrefabs.closedRoom.GetComponent<ClosedRoomTriggerScript>();
+			room.creatureFamilies = new FamilyScript[] {room.creatureFamilies[0], room.creatureFamilies[0], room.creatureFamilies[0]};
+			GameHandler.Instance.StartLevel(0);
+			Host.RunFrames(120);
+			Assert.Equal("Lvl0Stage0", Application.loadedLevelName);
+			LevelScript lvl = LevelScript.Instance;
+			PlayerAt(28f);
+			Host.RunFrames(140);
+			Assert.True(lvl.GetSolidBlock(18, 2));
+			for (int i = 0; i < 20 && lvl.GetSolidBlock(18, 2); i++) {
+				GameHandler.Instance.DestroyAllCreaturesHostileToPlayers();
+				Host.RunFrames(60);
+			}
+			Assert.False(lvl.GetSolidBlock(18, 2));
 		}
 	}
 
@@ -75,6 +108,30 @@ public class AdventureTests {
 			Assert.Equal(1, SaveScript.LoadGameProgress());
 			PartCollection collection = SaveScript.LoadCollection();
 			Assert.True(SaveScript.HasPart("drillArm", ref collection));
+		}
+	}
+
+	[Fact]
+	public void WinningLevelSixsLastFightSavesTheProgressOnTheWayToTheCredits() {
+		using (GameRun game = new GameRun()) {
+			SaveScript.SaveGameProgress(6);
+			game.Start("Hub6");
+			GameHandler.Instance.StartLevel(6);
+			for (int i = 0; i < 3; i++) {
+				Host.RunFrames(120);
+				GameHandler.Instance.LoadNext();
+			}
+			Host.RunFrames(120);
+			Assert.Equal("Lvl6Fight1", Application.loadedLevelName);
+			GameHandler.Instance.DestroyAllCreaturesHostileToPlayers();
+			Host.RunFrames(60);
+			GameObject player = GameHandler.Instance.GetPlayer(0);
+			player.transform.position = new Vector3(75f, 17.3f, 0);
+			Host.RunFrames(10);
+			game.Press(KeyCode.UpArrow);
+			Host.RunFrames(120);
+			Assert.Equal("SubHubCredits", Application.loadedLevelName);
+			Assert.Equal(7, SaveScript.LoadGameProgress());
 		}
 	}
 

@@ -152,7 +152,11 @@ public class LevelScript : MonoBehaviour
                 for (y = 0; y < sizeX; y++)
                 {
                     Color32 c = pixels[(x*sizeX) + y];
-                    gridBG[x, y] = GetBlockFromColor(c);
+                    int specialBlockIndex = GetBlockFromColor(c);
+                    if (specialBlockIndex != -1)
+                    {
+                        gridBG[x, y] = specialBlockIndex;
+                    }
                 }
             }
             PrintLevelBG();//actually prints out the first version
@@ -1102,7 +1106,7 @@ public class LevelScript : MonoBehaviour
             }
             rayInfo.hitPoint -= 0.5f * Vector2.one;
             
-            rayInfo.distance = (rayInfo.hitPoint - origin).magnitude;
+            rayInfo.distance = (rayInfo.hitPoint + 0.5f * Vector2.one - origin).magnitude;
             if (rayInfo.distance > maxDist)
             {
                 hit = 2;
@@ -1191,7 +1195,7 @@ public class LevelScript : MonoBehaviour
             rayInfo.hitBlockX = mapX;
             rayInfo.hitBlockY = mapY;
             rayInfo.hitPoint -= 0.5f * Vector2.one;
-            rayInfo.distance = (rayInfo.hitPoint - origin).magnitude;
+            rayInfo.distance = (rayInfo.hitPoint - origin2).magnitude;
             Vector2 fitPos;
             if (rayInfo.distance > maxDist)
             {
@@ -1317,7 +1321,7 @@ public class LevelScript : MonoBehaviour
             }
             rayInfo.hitPoint -= 0.5f * Vector2.one;
             
-            rayInfo.distance = (rayInfo.hitPoint - origin).magnitude;
+            rayInfo.distance = (rayInfo.hitPoint + 0.5f * Vector2.one - origin).magnitude;
             
             if (rayInfo.distance > maxDist)
             {

@@ -282,6 +282,10 @@ public class GameHandler : MonoBehaviour
 				currentEmail += emailFilter[i];
 			}
 		}
+		if (currentEmail.Contains("@"))
+		{
+			levels.Add(currentEmail);
+		}
 
 		currentEmail = string.Empty;
 		
@@ -1726,6 +1730,7 @@ public class GameHandler : MonoBehaviour
 					SaveScript.SaveResetInHubLocation(); //reset pos
 					SaveScript.SaveBossEncountered(false); //if atLevel == progress means currentBoss is corrolating to the progress level, therefore turn boss encountered off since the boss is now defeated
 				}
+				SaveScript.SaveGameProgress(gameProgress);
 				
 				levelProgress = LevelProgressState.HUB;
 				StartLoadScene("SubHubCredits", GameState.ADVENTURE);
