@@ -58,6 +58,9 @@ public class FamilyScript : MonoBehaviour {
                 partPref = PickBodyPart(creature.partSpots[i]);
 			}
 			lastPart = partPref;
+            if (partPref == null) {
+                continue;
+            }
 
             string setName = partPref.name;
             BodyPartScript setPart = ((GameObject)Instantiate (partPref)).GetComponent<BodyPartScript>();
@@ -82,6 +85,10 @@ public class FamilyScript : MonoBehaviour {
                 possibleParts[possibleCount] = i;
                 possibleCount++;
             }
+        }
+
+        if (possibleCount == 0) {
+            return null;
         }
 
         // Count the entire occurence value

@@ -30,6 +30,8 @@ public class InGamePauseMenuScript : GUILayoutMenuScript {
 	}
 
 	protected override void DoAction (string action) {
+		if (actionDecided)
+			return;
 		base.DoAction (action);
 		switch (action) {
 		case "continue":
