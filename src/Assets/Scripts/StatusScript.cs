@@ -94,8 +94,8 @@ public class StatusScript:MonoBehaviour{
 					r.x += UnityEngine.Random.Range(-15,15)*scale;
 					r.y += UnityEngine.Random.Range(-15,15)*scale;
 				}
-				int num2 = int.Parse(livesStr[i].ToString());
-				DrawTex( r, numbersTex[num2], from, scale);
+				int digit = int.Parse(livesStr[i].ToString());
+				DrawTex( r, numbersTex[digit], from, scale);
 			}
 			if(dyn.bitsChange || dyn.creature.HasInventoryOpen()){
 				DrawTex( rectBits, bitsTex, from, scale);
@@ -104,8 +104,8 @@ public class StatusScript:MonoBehaviour{
 					if(bitsStr.Length-1 < i) continue;
 					Rect r = rectBitsNums;
 					r.x += rectBitsNums.width*i;
-					int num2 = int.Parse(bitsStr[i].ToString());
-					DrawTex( r, numbersTex[num2], from, scale);
+					int digit = int.Parse(bitsStr[i].ToString());
+					DrawTex( r, numbersTex[digit], from, scale);
 				}
 			}
 			if(dyn.GetLives() == 0) return;
@@ -137,8 +137,8 @@ public class StatusScript:MonoBehaviour{
 						r.x += UnityEngine.Random.Range(-15,15)*scale;
 						r.y += UnityEngine.Random.Range(-15,15)*scale;
 					}
-					int num2 = int.Parse(tStr[i].ToString());
-					DrawTex( r, numbersTex[num2], from, scale);
+					int digit = int.Parse(tStr[i].ToString());
+					DrawTex( r, numbersTex[digit], from, scale);
 				}
 			}
 		}
