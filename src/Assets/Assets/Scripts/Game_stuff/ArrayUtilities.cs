@@ -119,19 +119,19 @@ public class ArrayUtilities : MonoBehaviour {
 			return;
 		}
 		
-		int nullCount = 0;
+		int nonNullCount = 0;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if(array[i] != null)
 			{
-				nullCount ++;
+				nonNullCount ++;
 			}
 			
 		}
 		
 		
 		int j = 0;
-		GameObject[] newArray = new GameObject[nullCount]; 
+		GameObject[] newArray = new GameObject[nonNullCount]; 
 		for (int i = 0; i < array.Length; i++)
 		{
 			if(array[i] != null)
