@@ -215,7 +215,7 @@ public class DynamicObject : MonoBehaviour {
 	}
 
 	public void HitShield(float amount) {
-        if ((bool)creature.shieldAbility) {
+        if (creature.shieldAbility) {
             creature.shieldAbility.ShieldHit();
         }
 
