@@ -300,8 +300,7 @@ public class AnimationScript : MonoBehaviour
     public void RotateBones(Transform part, Vector3 direction, Vector3 rotOffset)
     {
 
-        Quaternion m = Quaternion.LookRotation(Vector3.forward, direction);
-        part.rotation = m;
+        part.rotation = Quaternion.LookRotation(Vector3.forward, direction);
         part.eulerAngles += rotOffset;
 
         foreach (Transform t in part)
