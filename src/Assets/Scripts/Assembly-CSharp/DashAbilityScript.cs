@@ -216,11 +216,11 @@ public class DashAbilityScript : BaseAbility
 
 	private void TurnTo(Vector2 aim)
 	{
-		float num = Mathf.Atan2(this.direction.x, this.direction.y) * 57.29578f;
-		float num2 = Mathf.Atan2(aim.x, aim.y) * 57.29578f;
-		num = Mathf.MoveTowardsAngle(num, num2, this.rotSpeed * Time.deltaTime);
-		this.direction.x = Mathf.Sin(num * 0.0174532924f);
-		this.direction.y = Mathf.Cos(num * 0.0174532924f);
+		float angle = Mathf.Atan2(this.direction.x, this.direction.y) * 57.29578f;
+		float aimAngle = Mathf.Atan2(aim.x, aim.y) * 57.29578f;
+		angle = Mathf.MoveTowardsAngle(angle, aimAngle, this.rotSpeed * Time.deltaTime);
+		this.direction.x = Mathf.Sin(angle * 0.0174532924f);
+		this.direction.y = Mathf.Cos(angle * 0.0174532924f);
 		this.motion.SetVelocity(this.motion.GetVelocity().magnitude * this.direction);
 	}
 
@@ -439,10 +439,10 @@ public class DashAbilityScript : BaseAbility
 			}
 		}
 		this.motion.LockMotion(false);
-		Vector2 vector = this.motion.tf.position + (Vector3)(this.distance * direction);
-		Vector2 vector2 = (Vector2)this.motion.tf.position - vector;
+		Vector2 teleportPos = this.motion.tf.position + (Vector3)(this.distance * direction);
+		Vector2 toStart = (Vector2)this.motion.tf.position - teleportPos;
 		LevelScript.RayInfo rayInfo = new LevelScript.RayInfo();
-		LevelScript.Instance.TeleRayCast(vector, vector2.normalized, vector2.magnitude, this.motion, ref rayInfo);
+		LevelScript.Instance.TeleRayCast(teleportPos, toStart.normalized, toStart.magnitude, this.motion, ref rayInfo);
 		this.dynamicObject.unHittable = false;
 		this.creature.HideAllBodyParts(false);
 		this.DashEndStart();
@@ -477,10 +477,10 @@ public class DashAbilityScript : BaseAbility
 			GameObject[] array = this.intervalEffectObj;
 			for (int i = 0; i < array.Length; i++)
 			{
-				GameObject gameObject = array[i];
-				if (gameObject != null)
+				GameObject effectObj = array[i];
+				if (effectObj != null)
 				{
-					UnityEngine.Object.Destroy(gameObject);
+					UnityEngine.Object.Destroy(effectObj);
 				}
 			}
 			this.intervalEffectObj = new GameObject[0];
@@ -496,7 +496,7 @@ public class DashAbilityScript : BaseAbility
 		{
 			this.motion.anim.PlayAbilityAnim(this.postAnimName);
 		}
-		float num = this.distance / this.dashDuration;
+		float dashSpeed = this.distance / this.dashDuration;
 		if (this.holdPosAtEnd)
 		{
 			this.motion.LockMotion(true);
@@ -509,7 +509,7 @@ public class DashAbilityScript : BaseAbility
 				this.motion.SetIgnoreGravity(true);
 				this.motion.SetAllowDeAcc(false);
 			}
-			this.motion.SetVelocity(num * this.followThrough * this.motion.GetVelocity().normalized);
+			this.motion.SetVelocity(dashSpeed * this.followThrough * this.motion.GetVelocity().normalized);
 		}
 		if (this.teleport && this.hitBoxes.Length > 0)
 		{
@@ -541,10 +541,10 @@ public class DashAbilityScript : BaseAbility
 			GameObject[] array = this.intervalEffectObj;
 			for (int i = 0; i < array.Length; i++)
 			{
-				GameObject gameObject = array[i];
-				if (gameObject != null)
+				GameObject effectObj = array[i];
+				if (effectObj != null)
 				{
-					UnityEngine.Object.Destroy(gameObject);
+					UnityEngine.Object.Destroy(effectObj);
 				}
 			}
 		}
@@ -560,10 +560,10 @@ public class DashAbilityScript : BaseAbility
 	public void CreateHitBox(int num)
 	{
 		HitBoxCreationSettings hitBoxCreationSettings = this.hitBoxes[num];
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(hitBoxCreationSettings.hitBox, this.owner.transform.position, Quaternion.identity);
-		HitBoxScript component = gameObject.GetComponent<HitBoxScript>();
-		component.owner = this.owner;
-		component.fromAbility = this;
+		GameObject hitBoxObj = (GameObject)UnityEngine.Object.Instantiate(hitBoxCreationSettings.hitBox, this.owner.transform.position, Quaternion.identity);
+		HitBoxScript hitBox = hitBoxObj.GetComponent<HitBoxScript>();
+		hitBox.owner = this.owner;
+		hitBox.fromAbility = this;
 		if (this.hitboxInDashDirection)
 		{
 			float hitAngle = Vector3.Angle(Vector3.up, this.direction);
@@ -571,26 +571,26 @@ public class DashAbilityScript : BaseAbility
 			{
 				hitAngle = 360f - hitAngle;
 			}
-			component.hitAngle = hitAngle;
-			gameObject.transform.position += (Vector3)(hitBoxCreationSettings.offset.magnitude * this.direction);
+			hitBox.hitAngle = hitAngle;
+			hitBoxObj.transform.position += (Vector3)(hitBoxCreationSettings.offset.magnitude * this.direction);
 		}
 		else
 		{
-			Vector3 a = new Vector3(hitBoxCreationSettings.offset.x, hitBoxCreationSettings.offset.y, 0f);
+			Vector3 offset = new Vector3(hitBoxCreationSettings.offset.x, hitBoxCreationSettings.offset.y, 0f);
 			if (this.motion.faceDirection.x < 0f)
 			{
-				a.x *= -1f;
+				offset.x *= -1f;
 			}
-			gameObject.transform.position += a;
+			hitBoxObj.transform.position += offset;
 		}
-		component.faction = this.owner.GetComponent<DynamicObject>().GetFaction();
-		gameObject.transform.parent = base.transform;
+		hitBox.faction = this.owner.GetComponent<DynamicObject>().GetFaction();
+		hitBoxObj.transform.parent = base.transform;
 		if (hitBoxCreationSettings.effect != null)
 		{
-			GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(hitBoxCreationSettings.effect, base.transform.position, hitBoxCreationSettings.effect.transform.localRotation);
-			if (gameObject2.GetComponent<EffectHolderScript>() == null || gameObject2.GetComponent<EffectHolderScript>().attach)
+			GameObject effect = (GameObject)UnityEngine.Object.Instantiate(hitBoxCreationSettings.effect, base.transform.position, hitBoxCreationSettings.effect.transform.localRotation);
+			if (effect.GetComponent<EffectHolderScript>() == null || effect.GetComponent<EffectHolderScript>().attach)
 			{
-				gameObject2.transform.parent = base.transform;
+				effect.transform.parent = base.transform;
 			}
 		}
 	}
