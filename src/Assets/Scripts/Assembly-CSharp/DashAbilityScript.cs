@@ -219,8 +219,8 @@ public class DashAbilityScript : BaseAbility
 		float angle = Mathf.Atan2(this.direction.x, this.direction.y) * 57.29578f;
 		float aimAngle = Mathf.Atan2(aim.x, aim.y) * 57.29578f;
 		angle = Mathf.MoveTowardsAngle(angle, aimAngle, this.rotSpeed * Time.deltaTime);
-		this.direction.x = Mathf.Sin(angle * 0.0174532924f);
-		this.direction.y = Mathf.Cos(angle * 0.0174532924f);
+		this.direction.x = Mathf.Sin(angle * Mathf.Deg2Rad);
+		this.direction.y = Mathf.Cos(angle * Mathf.Deg2Rad);
 		this.motion.SetVelocity(this.motion.GetVelocity().magnitude * this.direction);
 	}
 
@@ -405,12 +405,12 @@ public class DashAbilityScript : BaseAbility
 				effectObj = (GameObject)UnityEngine.Object.Instantiate(this.intervalEffects[num].effect, this.motion.tf.position, UnityEngine.Random.rotation);
 				break;
 			case DashAbilityScript.IntervalEffect.EffectCreation.FEET_ALIGNED_RANDOM_ROT:
-				effectObj = (GameObject)UnityEngine.Object.Instantiate(this.intervalEffects[num].effect, this.motion.tf.position - new Vector3(0f, this.motion.c.bounds.extents.y, 0f), Quaternion.Euler(0f, (float)UnityEngine.Random.Range(0, 360), 0f));
+				effectObj = (GameObject)UnityEngine.Object.Instantiate(this.intervalEffects[num].effect, this.motion.tf.position - new Vector3(0f, this.motion.c.bounds.extents.y, 0f), Quaternion.Euler(0f, UnityEngine.Random.Range(0, 360), 0f));
 				break;
 			case DashAbilityScript.IntervalEffect.EffectCreation.ROTATION_ALIGNED_ATTACHED:
 				effectObj = (GameObject)UnityEngine.Object.Instantiate(this.intervalEffects[num].effect, this.motion.tf.position + this.intervalEffects[num].effect.transform.localPosition, this.motion.anim.GetRotation());
 				effectObj.transform.parent = this.motion.anim.tf;
-				effectObj.transform.localRotation = Quaternion.Euler(new Vector3(effectObj.transform.localRotation.eulerAngles.x, (float)UnityEngine.Random.Range(0, 360), effectObj.transform.localRotation.eulerAngles.z));
+				effectObj.transform.localRotation = Quaternion.Euler(new Vector3(effectObj.transform.localRotation.eulerAngles.x, UnityEngine.Random.Range(0, 360), effectObj.transform.localRotation.eulerAngles.z));
 				break;
 			}
 			ArrayUtilities.AddToGameObjectArray(effectObj, ref this.intervalEffectObj);
