@@ -67,16 +67,16 @@ public class BlockPlaceAbilityScript : SpecialAtkAbilityScript
 			GameObject[] array = this.placedBlocks;
 			for (int i = 0; i < array.Length; i++)
 			{
-				GameObject gameObject = array[i];
-				if (!(gameObject == null))
+				GameObject block = array[i];
+				if (!(block == null))
 				{
 					switch (this.handlePlacedBlocks)
 					{
 					case BlockPlaceAbilityScript.HandlePlacedBlocks.REMOVE:
-						instance.RemoveBlock((int)gameObject.transform.position.x, (int)gameObject.transform.position.y);
+						instance.RemoveBlock((int)block.transform.position.x, (int)block.transform.position.y);
 						break;
 					case BlockPlaceAbilityScript.HandlePlacedBlocks.DESTROY:
-						instance.DestroyBlock((int)gameObject.transform.position.x, (int)gameObject.transform.position.y);
+						instance.DestroyBlock((int)block.transform.position.x, (int)block.transform.position.y);
 						break;
 					}
 				}
@@ -95,29 +95,29 @@ public class BlockPlaceAbilityScript : SpecialAtkAbilityScript
 	{
 		HitBoxCreationSettings hitBoxCreationSettings = this.moves[move].hitBoxes[num];
 		this.PlaceBlock(move, num);
-		Vector3 a = hitBoxCreationSettings.offset;
+		Vector3 offset = hitBoxCreationSettings.offset;
 		if (this.motion.faceDirection.x < 0f)
 		{
-			a.x *= -1f;
+			offset.x *= -1f;
 		}
 		if (hitBoxCreationSettings.effect != null)
 		{
 			if (this.moves[move].turnEffectToAim)
 			{
-				UnityEngine.Object.Instantiate(hitBoxCreationSettings.effect, this.owner.transform.position + a, Quaternion.LookRotation(Vector3.forward, this.direction));
+				UnityEngine.Object.Instantiate(hitBoxCreationSettings.effect, this.owner.transform.position + offset, Quaternion.LookRotation(Vector3.forward, this.direction));
 			}
 			else if (this.moves[move].turnEffectToDirection != Vector3.zero)
 			{
-				Vector3 vector = this.moves[move].turnEffectToDirection;
+				Vector3 effectDirection = this.moves[move].turnEffectToDirection;
 				if (this.direction.x < 0f)
 				{
-					vector.x *= -1f;
+					effectDirection.x *= -1f;
 				}
-				UnityEngine.Object.Instantiate(hitBoxCreationSettings.effect, this.owner.transform.position + a, Quaternion.LookRotation(Vector3.forward, vector));
+				UnityEngine.Object.Instantiate(hitBoxCreationSettings.effect, this.owner.transform.position + offset, Quaternion.LookRotation(Vector3.forward, effectDirection));
 			}
 			else
 			{
-				UnityEngine.Object.Instantiate(hitBoxCreationSettings.effect, this.owner.transform.position + a, hitBoxCreationSettings.effect.transform.localRotation);
+				UnityEngine.Object.Instantiate(hitBoxCreationSettings.effect, this.owner.transform.position + offset, hitBoxCreationSettings.effect.transform.localRotation);
 			}
 		}
 	}
@@ -130,29 +130,29 @@ public class BlockPlaceAbilityScript : SpecialAtkAbilityScript
 		}
 		HitBoxCreationSettings hitBoxCreationSettings = this.moves[move].hitBoxes[num];
 		LevelScript instance = LevelScript.Instance;
-		Vector3 vector = this.firstBlockWasAtPos;
-		Vector3 a = hitBoxCreationSettings.offset;
+		Vector3 blockPos = this.firstBlockWasAtPos;
+		Vector3 offset = hitBoxCreationSettings.offset;
 		if (this.direction.x < 0f)
 		{
-			a.x *= -1f;
+			offset.x *= -1f;
 		}
-		vector += a;
-		vector.z = 0f;
-		int num2 = (int)(vector.x + 0.5f);
-		int num3 = (int)(vector.y + 0.5f);
-		if (instance.IsLegal(num2, num3) && !instance.GetSolidBlock(num2, num3) && (instance.GetBlockType(num2, num3) == 0 || instance.GetBlockIsBreakable(num2, num3)))
+		blockPos += offset;
+		blockPos.z = 0f;
+		int x = (int)(blockPos.x + 0.5f);
+		int y = (int)(blockPos.y + 0.5f);
+		if (instance.IsLegal(x, y) && !instance.GetSolidBlock(x, y) && (instance.GetBlockType(x, y) == 0 || instance.GetBlockIsBreakable(x, y)))
 		{
 			GameHandler.Instance.PlayClip(this.sound, true);
-			instance.SetBlockFromColor(num2, num3, hitBoxCreationSettings.hitBox.GetComponent<BlockDataScript>().color);
-			BlockOwnerScript blockOwnerScript = instance.GetBlockObject(num2, num3).AddComponent<BlockOwnerScript>();
+			instance.SetBlockFromColor(x, y, hitBoxCreationSettings.hitBox.GetComponent<BlockDataScript>().color);
+			BlockOwnerScript blockOwnerScript = instance.GetBlockObject(x, y).AddComponent<BlockOwnerScript>();
 			blockOwnerScript.owner = this.owner;
 			blockOwnerScript.faction = this.dynamicObject.GetFaction();
-			ArrayUtilities.AddToGameObjectArray(instance.GetBlockObject(num2, num3), ref this.placedBlocks);
+			ArrayUtilities.AddToGameObjectArray(instance.GetBlockObject(x, y), ref this.placedBlocks);
 			if (this.activateBlock)
 			{
-				ActivateBlockTimerScript activateBlockTimerScript = instance.GetBlockObject(num2, num3).AddComponent<ActivateBlockTimerScript>();
-				activateBlockTimerScript.x = num2;
-				activateBlockTimerScript.y = num3;
+				ActivateBlockTimerScript activateBlockTimerScript = instance.GetBlockObject(x, y).AddComponent<ActivateBlockTimerScript>();
+				activateBlockTimerScript.x = x;
+				activateBlockTimerScript.y = y;
 				activateBlockTimerScript.speed = 4f;
 			}
 		}
