@@ -85,9 +85,9 @@ public class FinalBossCrawlAbilityScript : BaseAbility
 
 	public override bool AIUse(AIBrainCapScript brainCap)
 	{
-		int num = (brainCap.target.position.x >= brainCap.tf.position.x) ? 1 : -1;
-		this.motion.SetFaceDirection(new Vector2((float)num, 0f));
-		if ((num < 0 && brainCap.tf.position.x < 49f) || (num > 0 && brainCap.tf.position.x > 100f) || Mathf.Abs(brainCap.target.position.x - brainCap.tf.position.x) < 4f)
+		int dir = (brainCap.target.position.x >= brainCap.tf.position.x) ? 1 : -1;
+		this.motion.SetFaceDirection(new Vector2(dir, 0f));
+		if ((dir < 0 && brainCap.tf.position.x < 49f) || (dir > 0 && brainCap.tf.position.x > 100f) || Mathf.Abs(brainCap.target.position.x - brainCap.tf.position.x) < 4f)
 		{
 			this.StopAbility();
 			((FinalBossAI)brainCap.GetAI()).SetState(FinalBossAI.State.CHASE, brainCap);
