@@ -60,14 +60,14 @@ public class EffectHolderScript : MonoBehaviour
 	public void CreateEffect(int num, Vector3 inScale)
 	{
 		createdEffects++;
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(effects[num].prefab, base.transform.position + effects[num].offset, base.transform.rotation);
+		GameObject effect = (GameObject)UnityEngine.Object.Instantiate(effects[num].prefab, base.transform.position + effects[num].offset, base.transform.rotation);
 		if (effects[num].attach)
 		{
-			gameObject.transform.parent = base.transform.parent;
+			effect.transform.parent = base.transform.parent;
 		}
-		gameObject.transform.localScale = inScale;
-		gameObject.GetComponent<MeshRenderer>().material = effects[num].mat;
-		EffectScript effectScript = gameObject.AddComponent<EffectScript>();
+		effect.transform.localScale = inScale;
+		effect.GetComponent<MeshRenderer>().material = effects[num].mat;
+		EffectScript effectScript = effect.AddComponent<EffectScript>();
 		bool createNextAfterDuration = false;
 		if (effects.Length != num + 1 && effects[num + 1].createAtEndOfPreviousEffect)
 		{
