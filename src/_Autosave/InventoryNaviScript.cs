@@ -185,7 +185,7 @@ public class InventoryNaviScript : BaseAbility {
 	
 	protected void SetState (State setState) {
 
-		if ((bool)inventoryGraphicScript) {
+		if (inventoryGraphicScript) {
 			inventoryGraphicScript.SetTitle(string.Empty);
 			inventoryGraphicScript.SetDescription(string.Empty);
 			inventoryGraphicScript.SetDescription2(string.Empty);

@@ -108,7 +108,7 @@ public class SpeakAbilityScript : BaseAbility
 		GameHandler.Instance.PlayClip (owner.GetComponent<AIBrainCapScript>().talkSound);
 
 		if (instaTalk) {
-			((CameraController)cam).GetComponent<StatusScript>().Hide (true);
+			cam.GetComponent<StatusScript>().Hide (true);
 			gameHandler.HideAllPlayerStatus (true);
 		}
 		
@@ -208,7 +208,7 @@ public class SpeakAbilityScript : BaseAbility
 		if (instaTalk) {
 			instaTalked = true;
 			gameHandler.LockPlayers(false);
-			((CameraController)cam).GetComponent<StatusScript>().Hide (false);
+			cam.GetComponent<StatusScript>().Hide (false);
 			gameHandler.HideAllPlayerStatus (false);
 		}
 
