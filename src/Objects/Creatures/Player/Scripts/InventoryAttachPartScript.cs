@@ -106,8 +106,7 @@ public class InventoryAttachPartScript : InventoryStatsScript
 
     public bool RoomForItem(string name, bool putBackExemption)
     {
-        bool foundbp = RoomForItem2(name, putBackExemption);
-        return foundbp;
+        return RoomForItem2(name, putBackExemption);
     }
 
     public bool RoomForItem2(string name, bool putBackExemption)
