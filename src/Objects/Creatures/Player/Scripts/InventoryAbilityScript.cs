@@ -89,17 +89,17 @@ public class InventoryAbilityScript : InventoryBreakIntoBitsScript
         if (differentItems.Length > 0 && actionSelected == 0) // if inventory is not empty and selecting item GUI
         {
             // create box part spots
-            float a = 360f / differentItems.Length;
-            float b = 90;
+            float spacing = 360f / differentItems.Length;
+            float targetPos = 90;
             RotInventory();
             itemSelected = -1;
             for (int i = 0; i < differentItems.Length; i++)
             {
-                float c = 90 + a * i + rot;
+                float pos = 90 + spacing * i + rot;
                 if (itemSelected == -1) //search for selected item
                 {
-                    float abs = Mathf.Abs(Mathf.DeltaAngle(b, c));
-                    if (abs <= a * 0.5f)
+                    float abs = Mathf.Abs(Mathf.DeltaAngle(targetPos, pos));
+                    if (abs <= spacing * 0.5f)
                     {
                         // enlarge selected body part gradually
                         if (differentItems[i].transform.localScale.x < 3.7f)
@@ -133,8 +133,8 @@ public class InventoryAbilityScript : InventoryBreakIntoBitsScript
                 }
 
                 Vector3 v = Vector2.zero;
-                v.x = Mathf.Cos(c * Mathf.Deg2Rad) * radius;
-                v.y = Mathf.Sin(c * Mathf.Deg2Rad) * radius;
+                v.x = Mathf.Cos(pos * Mathf.Deg2Rad) * radius;
+                v.y = Mathf.Sin(pos * Mathf.Deg2Rad) * radius;
                 v.z = distanceGUI;
                 differentItems[i].transform.position = owner.transform.position + v;
             }
