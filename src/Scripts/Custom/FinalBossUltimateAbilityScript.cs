@@ -99,12 +99,12 @@ public class FinalBossUltimateAbilityScript : BaseAbility {
 		ShootProjectile(direction, 0);
 	}
 
-	private void ShootProjectile(Vector2 direction, int m) {
+	private void ShootProjectile(Vector2 direction, int missileType) {
 		Vector3 pos = motion.tf.position + Vector3.up * 4.0f;
 		pos += (Vector3)(direction * 4);
 		pos.z = 0;
 		GameObject proj;
-		if(m == 0) {
+		if(missileType == 0) {
 			proj = (GameObject)GameObject.Instantiate(missile, pos, missile.transform.localRotation);
 		} else {
 			proj = (GameObject)GameObject.Instantiate(giantMissile, pos, giantMissile.transform.localRotation);
