@@ -339,9 +339,9 @@ public override bool AIUse(AIBrainCapScript ai)
 								else
 								if (usageAI.usedFor == AIUsage.Use.RETURN_TO_STAGE)
 								{
-										int mm = (int)(LevelScript.Instance.sizeX*0.5f);
+										int middleX = (int)(LevelScript.Instance.sizeX*0.5f);
 										
-										if (mm > motion.tf.position.x)
+										if (middleX > motion.tf.position.x)
 											dir.x = 0.5f;
 										else
 											dir.x = -0.5f;

@@ -436,9 +436,9 @@ public class BaseAbility : MonoBehaviour
 									}
 									else
 									{
-										int mm = (int)(LevelScript.Instance.sizeX*0.5f);
+										int middleX = (int)(LevelScript.Instance.sizeX*0.5f);
 										
-										if (mm > motion.tf.position.x)
+										if (middleX > motion.tf.position.x)
 											dir.x = 0.5f;
 										else
 											dir.x = -0.5f;
