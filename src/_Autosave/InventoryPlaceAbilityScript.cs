@@ -70,20 +70,20 @@ public class InventoryPlaceAbilityScript : InventoryAttachPartScript {
 	protected override void HandleAbilityPlacementGUI () {
 		SelectAbilityPlace();
 		
-		string hS = "No direction + Special.";
+		string inputHint = "No direction + Special.";
 		if (SASlotSelected == 1) {
-			hS = "Up + Special.";
+			inputHint = "Up + Special.";
 		} else if (SASlotSelected == 2) {
-			hS = "Side + Special.";
+			inputHint = "Side + Special.";
 		} else if (SASlotSelected == 3) {
-			hS = "Down + Special.";
+			inputHint = "Down + Special.";
 		}
 		if (!IsTutorial()) {
 			inventoryGraphicScript.SetDescription("Choose the direction you want\nthe ability assigned to.");
 		} else {
 			inventoryGraphicScript.SetDescription("Place the ability on the up \ndirection.");
 		}
-		inventoryGraphicScript.SetDescription2 ("While playing, hold the chosen\ndirection and press the ability\nbutton to activate.\n\n" + hS);
+		inventoryGraphicScript.SetDescription2 ("While playing, hold the chosen\ndirection and press the ability\nbutton to activate.\n\n" + inputHint);
 		
 		if (ctrl.GetNewButtonBypass(Button.jump) || ctrl.GetNewButtonBypass(Button.attack)) {
 			if (IsTutorial () && SASlotSelected != 1) {
