@@ -190,19 +190,19 @@ public class MenuScript : MonoBehaviour
 
         foreach (GameObject gameObject in this.fades)
         {
-            MenuFadeScript component2 = gameObject.GetComponent<MenuFadeScript>();
+            MenuFadeScript fade = gameObject.GetComponent<MenuFadeScript>();
 
-            if (component2.fadeOut)
+            if (fade.fadeOut)
             {
-                component2.alphaFadeValue = Mathf.Clamp01(component2.alphaFadeValue - Time.deltaTime / component2.fadeTime);
+                fade.alphaFadeValue = Mathf.Clamp01(fade.alphaFadeValue - Time.deltaTime / fade.fadeTime);
             }
             else
             {
-                component2.alphaFadeValue = Mathf.Clamp01(component2.alphaFadeValue + Time.deltaTime / component2.fadeTime);
+                fade.alphaFadeValue = Mathf.Clamp01(fade.alphaFadeValue + Time.deltaTime / fade.fadeTime);
             }
 
-            GUI.color = new Color(1f, 1f, 1f, component2.alphaFadeValue);
-            GUI.DrawTexture(screenRect, component2.tex);
+            GUI.color = new Color(1f, 1f, 1f, fade.alphaFadeValue);
+            GUI.DrawTexture(screenRect, fade.tex);
         }
     }
 
