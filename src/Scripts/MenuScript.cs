@@ -18,11 +18,11 @@ public class MenuGraphic
     {
         if (this.stretchToScreen)
         {
-            this.rect = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+            this.rect = new Rect(0f, 0f, Screen.width, Screen.height);
         }
         else
         {
-            this.rect = new Rect((float)Screen.width * this.onScreenPos.x - (float)this.tex.width * this.scale * 0.5f + this.OffsetFromPos.x, (float)Screen.height * this.onScreenPos.y - (float)this.tex.height * this.scale * 0.5f + this.OffsetFromPos.y, (float)this.tex.width * this.scale, (float)this.tex.height * this.scale);
+            this.rect = new Rect(Screen.width * this.onScreenPos.x - this.tex.width * this.scale * 0.5f + this.OffsetFromPos.x, Screen.height * this.onScreenPos.y - this.tex.height * this.scale * 0.5f + this.OffsetFromPos.y, this.tex.width * this.scale, this.tex.height * this.scale);
         }
     }
 }
@@ -186,7 +186,7 @@ public class MenuScript : MonoBehaviour
             return;
         }
 
-        Rect screenRect = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+        Rect screenRect = new Rect(0f, 0f, Screen.width, Screen.height);
 
         foreach (GameObject gameObject in this.fades)
         {
@@ -242,12 +242,12 @@ public class MenuScript : MonoBehaviour
         {
             for (int i = 0; i < this.menu[this.atMenu].mb.Length; i++)
             {
-                if (this.menu[this.atMenu].mb[i].rect.Contains(new Vector2(Input.mousePosition.x, Mathf.Abs(Input.mousePosition.y - (float)Screen.height))))
+                if (this.menu[this.atMenu].mb[i].rect.Contains(new Vector2(Input.mousePosition.x, Mathf.Abs(Input.mousePosition.y - Screen.height))))
                 {
                     this.SetSelectedOption(i);
                     break;
                 }
-                else if (this.menu[this.atMenu].mb[i].rect.Contains(new Vector2(this.preMouse.x, Mathf.Abs(this.preMouse.y - (float)Screen.height))))
+                else if (this.menu[this.atMenu].mb[i].rect.Contains(new Vector2(this.preMouse.x, Mathf.Abs(this.preMouse.y - Screen.height))))
                 {
                     this.NoSelectedOption();
                 }
@@ -647,7 +647,7 @@ public class MenuScript : MonoBehaviour
         {
             for (int i = 0; i < this.menu[this.atMenu].mb.Length; i++)
             {
-                if (this.menu[this.atMenu].mb[i].rect.Contains(new Vector2(Input.mousePosition.x, Mathf.Abs(Input.mousePosition.y - (float)Screen.height))))
+                if (this.menu[this.atMenu].mb[i].rect.Contains(new Vector2(Input.mousePosition.x, Mathf.Abs(Input.mousePosition.y - Screen.height))))
                 {
                     return true;
                 }
