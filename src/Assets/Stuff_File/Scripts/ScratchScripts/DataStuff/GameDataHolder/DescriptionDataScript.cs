@@ -12,16 +12,16 @@ public class DescriptionDataScript
 		
 		
 		data = data.TrimStart('#');
-		string[] data2 = data.Split('#');
+		string[] entries = data.Split('#');
 		int i = 0;
 		int j = 0;
 		bool split = true;
-		for(int q = 0; q < data2.Length; q ++){
+		for(int q = 0; q < entries.Length; q ++){
 			if(split == true){
-				names[i] = data2[q].TrimStart('0','1','2','3','4','5','6','7','8','9').Trim();
+				names[i] = entries[q].TrimStart('0','1','2','3','4','5','6','7','8','9').Trim();
 				i ++;
 			} else {
-				descriptions[j] = data2[q].Trim();
+				descriptions[j] = entries[q].Trim();
 				j ++;
 			}
 			split = !split;
