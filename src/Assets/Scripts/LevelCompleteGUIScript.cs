@@ -79,10 +79,10 @@ public class LevelCompleteGUIScript : OrthoGUIScript {
 		//Spawn ability graphic
 		if(partExample.ability != null) {
 			GameObject g = partExample.GetAbility().ability3DGraphic;
-			GameObject h =(GameObject) Instantiate(g,emblemHolder.position,g.transform.rotation);
-			h.layer = LayerMask.NameToLayer("OrthoGUI");
-			h.transform.parent = emblemHolder;
-			h.transform.localScale = Vector3.one*0.8f;
+			GameObject emblem =(GameObject) Instantiate(g,emblemHolder.position,g.transform.rotation);
+			emblem.layer = LayerMask.NameToLayer("OrthoGUI");
+			emblem.transform.parent = emblemHolder;
+			emblem.transform.localScale = Vector3.one*0.8f;
 		}
 
 		partName.text = gameHandler.partDescriptionData.names[partExample.index];
