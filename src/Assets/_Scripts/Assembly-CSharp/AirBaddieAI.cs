@@ -47,15 +47,15 @@ public class AirBaddieAI : GroundBaddieAI
 
 	public override void WaitState(AIBrainCapScript brainCap)
 	{
-		bool flag = !IsAir(brainCap, -1f) || !IsAir(brainCap, -2f);
-		bool flag2 = !IsAir(brainCap, 1f) || !IsAir(brainCap, 2f);
-		if (flag ^ flag2)
+		bool blockedLeft = !IsAir(brainCap, -1f) || !IsAir(brainCap, -2f);
+		bool blockedRight = !IsAir(brainCap, 1f) || !IsAir(brainCap, 2f);
+		if (blockedLeft ^ blockedRight)
 		{
-			if (flag2)
+			if (blockedRight)
 			{
 				brainCap.motion.faceDirection.x = -1f;
 			}
-			else if (flag)
+			else if (blockedLeft)
 			{
 				brainCap.motion.faceDirection.x = 1f;
 			}

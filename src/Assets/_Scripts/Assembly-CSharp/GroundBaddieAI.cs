@@ -78,15 +78,15 @@ public class GroundBaddieAI : AI
 	{
 		if (brainCap.motion.onGround)
 		{
-			bool flag = IsWall(brainCap, -1f);
-			bool flag2 = IsWall(brainCap, 1f);
-			if (flag ^ flag2)
+			bool wallLeft = IsWall(brainCap, -1f);
+			bool wallRight = IsWall(brainCap, 1f);
+			if (wallLeft ^ wallRight)
 			{
-				if (flag2)
+				if (wallRight)
 				{
 					brainCap.motion.faceDirection.x = -1f;
 				}
-				else if (flag)
+				else if (wallLeft)
 				{
 					brainCap.motion.faceDirection.x = 1f;
 				}

@@ -41,15 +41,15 @@ public class LurkAI : AI
 		subAI.Action(creature);
 		if (drooling && creature.motion.onGround)
 		{
-			bool flag = IsWall(creature, -1f);
-			bool flag2 = IsWall(creature, 1f);
-			if (flag ^ flag2)
+			bool wallLeft = IsWall(creature, -1f);
+			bool wallRight = IsWall(creature, 1f);
+			if (wallLeft ^ wallRight)
 			{
-				if (flag2)
+				if (wallRight)
 				{
 					creature.motion.faceDirection.x = -1f;
 				}
-				else if (flag)
+				else if (wallLeft)
 				{
 					creature.motion.faceDirection.x = 1f;
 				}
