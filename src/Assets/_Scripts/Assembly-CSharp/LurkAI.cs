@@ -24,16 +24,16 @@ public class LurkAI : AI
 
 	public float RandomPlaceAroundMe(AIBrainCapScript creature)
 	{
-		float num = moveLength * 0.5f + Random.value * moveLength;
+		float offset = moveLength * 0.5f + Random.value * moveLength;
 		if (!IsWallScalable(creature, 1f, 0f, false))
 		{
-			num *= -1f;
+			offset *= -1f;
 		}
 		else if (IsWallScalable(creature, -1f, 0f, false) && Random.value > 0.5f)
 		{
-			num *= -1f;
+			offset *= -1f;
 		}
-		return creature.tf.position.x + num;
+		return creature.tf.position.x + offset;
 	}
 
 	public override void Action(AIBrainCapScript creature)
