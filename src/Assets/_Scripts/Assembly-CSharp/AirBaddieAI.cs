@@ -77,7 +77,7 @@ public class AirBaddieAI : GroundBaddieAI
 		{
 			brainCap.target = closest;
 		}
-		if ((bool)brainCap.target)
+		if (brainCap.target)
 		{
 			if (brainCap.tf.position.x > brainCap.target.position.x)
 			{

@@ -445,7 +445,7 @@ public class AI
 		while(true)
 		{
 			stop = true;
-			for(int i = (int)(x - (int)(width/2)); i <= x + (int)(width/2); i ++)
+			for(int i = x - (int)(width/2); i <= x + (int)(width/2); i ++)
 			{
 				if(y <= 0)
 				{
