@@ -24,16 +24,16 @@ public class LurkAI : AI
 
 	public float RandomPlaceAroundMe(AIBrainCapScript creature)
 	{
-		float num = moveLength * 0.5f + Random.value * moveLength;
+		float offset = moveLength * 0.5f + Random.value * moveLength;
 		if (!IsWallScalable(creature, 1f, 0f, false))
 		{
-			num *= -1f;
+			offset *= -1f;
 		}
 		else if (IsWallScalable(creature, -1f, 0f, false) && Random.value > 0.5f)
 		{
-			num *= -1f;
+			offset *= -1f;
 		}
-		return creature.tf.position.x + num;
+		return creature.tf.position.x + offset;
 	}
 
 	public override void Action(AIBrainCapScript creature)
@@ -41,15 +41,15 @@ public class LurkAI : AI
 		subAI.Action(creature);
 		if (drooling && creature.motion.onGround)
 		{
-			bool flag = IsWall(creature, -1f);
-			bool flag2 = IsWall(creature, 1f);
-			if (flag ^ flag2)
+			bool wallLeft = IsWall(creature, -1f);
+			bool wallRight = IsWall(creature, 1f);
+			if (wallLeft ^ wallRight)
 			{
-				if (flag2)
+				if (wallRight)
 				{
 					creature.motion.faceDirection.x = -1f;
 				}
-				else if (flag)
+				else if (wallLeft)
 				{
 					creature.motion.faceDirection.x = 1f;
 				}
