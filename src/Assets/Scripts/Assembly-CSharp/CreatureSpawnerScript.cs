@@ -17,18 +17,18 @@ public class CreatureSpawnerScript : MonoBehaviour
 	public void Activate(GameObject owner, Vector3 pos)
 	{
 		this.owner = owner;
-		DynamicObject component = ((GameObject)UnityEngine.Object.Instantiate(this.creature, pos, Quaternion.identity)).GetComponent<DynamicObject>();
-		component.SetFaction(owner.GetComponent<DynamicObject>().GetFaction());
-		component.minionOwner = owner;
-		component.creature.SetPalette(owner.GetComponent<CreatureScript>().GetMainPartMat());
+		DynamicObject minion = ((GameObject)UnityEngine.Object.Instantiate(this.creature, pos, Quaternion.identity)).GetComponent<DynamicObject>();
+		minion.SetFaction(owner.GetComponent<DynamicObject>().GetFaction());
+		minion.minionOwner = owner;
+		minion.creature.SetPalette(owner.GetComponent<CreatureScript>().GetMainPartMat());
 		if (this.clone)
 		{
-			component.clone = true;
-			component.creature.SetBuild(owner.GetComponent<CreatureScript>().GetBuild());
-			component.SetDamage(owner.GetComponent<DynamicObject>().GetDamage());
+			minion.clone = true;
+			minion.creature.SetBuild(owner.GetComponent<CreatureScript>().GetBuild());
+			minion.SetDamage(owner.GetComponent<DynamicObject>().GetDamage());
 		}
-		GameHandler.Instance.AddCreature(component.creature);
-		this.minions.Add(component.gameObject);
+		GameHandler.Instance.AddCreature(minion.creature);
+		this.minions.Add(minion.gameObject);
 	}
 
 	public void DestroyMinions()
@@ -59,19 +59,19 @@ public class CreatureSpawnerScript : MonoBehaviour
 				return;
 			}
 		}
-		bool flag = true;
+		bool noMinionLeft = true;
 		for (int i = 0; i < this.minions.Count; i++)
 		{
 			if ((GameObject)this.minions[i] != null)
 			{
-				flag = false;
+				noMinionLeft = false;
 				if ((((GameObject)this.minions[i]).transform.position - this.owner.transform.position).magnitude > 50f)
 				{
 					((GameObject)this.minions[i]).GetComponent<DynamicObject>().Die();
 				}
 			}
 		}
-		if (flag)
+		if (noMinionLeft)
 		{
 			UnityEngine.Object.Destroy(base.gameObject);
 		}
