@@ -873,8 +873,7 @@ public class GameHandler : MonoBehaviour
 	
 	public void AddCreature(CreatureScript creature)
 	{
-		CreatureScript t = creature;
-		ArrayUtilities.AddToCreatureArray(t, ref creatures);
+		ArrayUtilities.AddToCreatureArray(creature, ref creatures);
 	}
 	
 	public void ResetCreatures()
@@ -1792,8 +1791,7 @@ public class GameHandler : MonoBehaviour
 
 	public void ResetPlayerBits()
 	{
-		GameObject[] p = players;
-		foreach (GameObject player in p)
+		foreach (GameObject player in players)
 		{
 			if(player)
 			{
