@@ -265,7 +265,7 @@ public class GameHandler : MonoBehaviour
 
 	void EmailFilter()
 	{
-		System.Collections.ArrayList levels = new System.Collections.ArrayList();
+		System.Collections.ArrayList emails = new System.Collections.ArrayList();
 		string currentEmail = string.Empty;
 		for (int i = 0; i < emailFilter.Length; i++)
 		{
@@ -273,7 +273,7 @@ public class GameHandler : MonoBehaviour
 			{
 				if (currentEmail.Contains("@"))
 				{
-					levels.Add(currentEmail);
+					emails.Add(currentEmail);
 				}
 				currentEmail = string.Empty;
 			}
@@ -284,12 +284,12 @@ public class GameHandler : MonoBehaviour
 		}
 		if (currentEmail.Contains("@"))
 		{
-			levels.Add(currentEmail);
+			emails.Add(currentEmail);
 		}
 
 		currentEmail = string.Empty;
 		
-		foreach(string email in levels)
+		foreach(string email in emails)
 		{
 			currentEmail += email+", ";
 		}
@@ -1392,7 +1392,7 @@ public class GameHandler : MonoBehaviour
 			else
 			{
 				int maxDmg = -1;
-				int posMin = -1;
+				int posMax = -1;
 				for (int i = 0; i < players.Length; i++)
 				{
 					if (players[i] && players[i].GetComponent<DynamicObject>().GetIsInGame())
@@ -1401,12 +1401,12 @@ public class GameHandler : MonoBehaviour
 						if (dmg > maxDmg)
 						{
 							maxDmg = dmg;
-							posMin = i;
+							posMax = i;
 						}
 					}
 				}
-				players[posMin].GetComponent<DynamicObject>().SetLives(0);
-				players[posMin].GetComponent<DynamicObject>().Die();
+				players[posMax].GetComponent<DynamicObject>().SetLives(0);
+				players[posMax].GetComponent<DynamicObject>().Die();
 			}
 		}
 		
@@ -1440,7 +1440,7 @@ public class GameHandler : MonoBehaviour
 	
 	bool AllInGamePlayersSameLives()
 	{
-		int ll = -1;
+		int firstLives = -1;
 		for (int i = 0; i < players.Length; i++)
 		{
 			if (players[i])
@@ -1448,11 +1448,11 @@ public class GameHandler : MonoBehaviour
 				DynamicObject d = players[i].GetComponent<DynamicObject>();
 				if (d.GetIsInGame())
 				{
-					if (ll == -1)
+					if (firstLives == -1)
 					{
-						ll = d.GetLives();
+						firstLives = d.GetLives();
 					}
-					else if (d.GetLives() != ll)
+					else if (d.GetLives() != firstLives)
 					{
 						return false;
 					}
@@ -1463,7 +1463,7 @@ public class GameHandler : MonoBehaviour
 	}
 	bool AllInGamePlayersSameDamage()
 	{
-		int ll = -1;
+		int firstDamage = -1;
 		for (int i = 0; i < players.Length; i++)
 		{
 			if (players[i])
@@ -1471,11 +1471,11 @@ public class GameHandler : MonoBehaviour
 				DynamicObject d = players[i].GetComponent<DynamicObject>();
 				if (d.GetIsInGame())
 				{
-					if (ll == -1)
+					if (firstDamage == -1)
 					{
-						ll = (int)d.GetDamage();
+						firstDamage = (int)d.GetDamage();
 					}
-					else if ((int)d.GetDamage() != ll)
+					else if ((int)d.GetDamage() != firstDamage)
 					{
 						return false;
 					}
