@@ -334,28 +334,28 @@ public class LevelScript : MonoBehaviour
 
         if (bgPlanes.bottomLeftCornerPrefab != null)
         {
-            GameObject newPlane = (GameObject)Instantiate(bgPlanes.bottomLeftCornerPrefab, new Vector3(-halfPlaneSize - (float)0.5, -halfPlaneSize - (float)0.5, bgPlanes.distanceZ), Quaternion.identity);
+            GameObject newPlane = (GameObject)Instantiate(bgPlanes.bottomLeftCornerPrefab, new Vector3(-halfPlaneSize - 0.5f, -halfPlaneSize - 0.5f, bgPlanes.distanceZ), Quaternion.identity);
             newPlane.layer = LayerMask.NameToLayer("BGBlocks");
             newPlane.transform.parent = transform;
         }
 
         if (bgPlanes.bottomRightCornerPrefab != null)
         {
-            GameObject newPlane = (GameObject)Instantiate(bgPlanes.bottomRightCornerPrefab, new Vector3(sizeX + halfPlaneSize - (float)0.5, -halfPlaneSize - (float)0.5, bgPlanes.distanceZ), Quaternion.identity);
+            GameObject newPlane = (GameObject)Instantiate(bgPlanes.bottomRightCornerPrefab, new Vector3(sizeX + halfPlaneSize - 0.5f, -halfPlaneSize - 0.5f, bgPlanes.distanceZ), Quaternion.identity);
             newPlane.layer = LayerMask.NameToLayer("BGBlocks");
             newPlane.transform.parent = transform;
         }
 
         if (bgPlanes.topLeftCornerPrefab != null)
         {
-            GameObject newPlane = (GameObject)Instantiate(bgPlanes.topLeftCornerPrefab, new Vector3(-halfPlaneSize - (float)0.5, sizeY + halfPlaneSize - (float)0.5, bgPlanes.distanceZ), Quaternion.identity);
+            GameObject newPlane = (GameObject)Instantiate(bgPlanes.topLeftCornerPrefab, new Vector3(-halfPlaneSize - 0.5f, sizeY + halfPlaneSize - 0.5f, bgPlanes.distanceZ), Quaternion.identity);
             newPlane.layer = LayerMask.NameToLayer("BGBlocks");
             newPlane.transform.parent = transform;
         }
 
         if (bgPlanes.topRightCornerPrefab != null)
         {
-            GameObject newPlane = (GameObject)Instantiate(bgPlanes.topRightCornerPrefab, new Vector3(sizeX + halfPlaneSize - (float)0.5, sizeY + halfPlaneSize - (float)0.5, bgPlanes.distanceZ), Quaternion.identity);
+            GameObject newPlane = (GameObject)Instantiate(bgPlanes.topRightCornerPrefab, new Vector3(sizeX + halfPlaneSize - 0.5f, sizeY + halfPlaneSize - 0.5f, bgPlanes.distanceZ), Quaternion.identity);
             newPlane.layer = LayerMask.NameToLayer("BGBlocks");
             newPlane.transform.parent = transform;
         }
@@ -365,14 +365,14 @@ public class LevelScript : MonoBehaviour
         {
             if (bgPlanes.leftPlanePrefab != null)
             {
-                GameObject newPlane = (GameObject)Instantiate(bgPlanes.leftPlanePrefab, new Vector3(-halfPlaneSize - (float)0.5, i - (float)0.5, bgPlanes.distanceZ), Quaternion.identity);
+                GameObject newPlane = (GameObject)Instantiate(bgPlanes.leftPlanePrefab, new Vector3(-halfPlaneSize - 0.5f, i - 0.5f, bgPlanes.distanceZ), Quaternion.identity);
                 newPlane.layer = LayerMask.NameToLayer("BGBlocks");
                 newPlane.transform.parent = transform;
             }
 
             if (bgPlanes.rightPlanePrefab != null)
             {
-                GameObject newPlane = (GameObject)Instantiate(bgPlanes.rightPlanePrefab, new Vector3(sizeX + halfPlaneSize - (float)0.5, i - (float)0.5, bgPlanes.distanceZ), Quaternion.identity);
+                GameObject newPlane = (GameObject)Instantiate(bgPlanes.rightPlanePrefab, new Vector3(sizeX + halfPlaneSize - 0.5f, i - 0.5f, bgPlanes.distanceZ), Quaternion.identity);
                 newPlane.layer = LayerMask.NameToLayer("BGBlocks");
                 newPlane.transform.parent = transform;
             }
@@ -382,14 +382,14 @@ public class LevelScript : MonoBehaviour
         {
             if (bgPlanes.topPlanePrefab != null)
             {
-                 GameObject newPlane = (GameObject)Instantiate(bgPlanes.topPlanePrefab, new Vector3(i - (float)0.5, sizeY + halfPlaneSize - (float)0.5, bgPlanes.distanceZ), Quaternion.identity);
+                 GameObject newPlane = (GameObject)Instantiate(bgPlanes.topPlanePrefab, new Vector3(i - 0.5f, sizeY + halfPlaneSize - 0.5f, bgPlanes.distanceZ), Quaternion.identity);
                  newPlane.layer = LayerMask.NameToLayer("BGBlocks");
                  newPlane.transform.parent = transform;
             }
             
             if (bgPlanes.bottomPlanePrefab != null)
             {
-                GameObject newPlane = (GameObject)Instantiate(bgPlanes.bottomPlanePrefab, new Vector3(i - (float)0.5, -halfPlaneSize - (float)0.5, bgPlanes.distanceZ), Quaternion.identity);
+                GameObject newPlane = (GameObject)Instantiate(bgPlanes.bottomPlanePrefab, new Vector3(i - 0.5f, -halfPlaneSize - 0.5f, bgPlanes.distanceZ), Quaternion.identity);
                 newPlane.layer = LayerMask.NameToLayer("BGBlocks");
                 newPlane.transform.parent = transform;
             }
