@@ -323,7 +323,7 @@ public class PickUpScript : MonoBehaviour
 		Vector3 aStep = move/steps;
 		Vector3 step = aStep;
 		
-		int lowBound, highBound, leftBound, rightBound;
+		int lowBound, highBound, topBound, bottomBound;
 
 		for(;steps > 0;steps--)
 		{
@@ -333,18 +333,18 @@ public class PickUpScript : MonoBehaviour
 			{
 				lowBound = (int)(pos.x+step.x-bounds.extents.x+.5f);
 				highBound = (int)(pos.x+step.x+bounds.extents.x+.5f);
-				rightBound = (int)(pos.y-bounds.extents.y+.5f);
-				leftBound = (int)(pos.y-bounds.extents.y+increase+.5f);
+				bottomBound = (int)(pos.y-bounds.extents.y+.5f);
+				topBound = (int)(pos.y-bounds.extents.y+increase+.5f);
 				
 				if(lowBound >= 0 &&
 					highBound < lvl.sizeX && 
-					rightBound >= 0 && 
-					leftBound < lvl.sizeY)
+					bottomBound >= 0 && 
+					topBound < lvl.sizeY)
 				{
 					if(step.x > 0)
 					{
-						if(lvl.GetSolidBlock(highBound, rightBound) || 
-							lvl.GetSolidBlock(highBound, leftBound))
+						if(lvl.GetSolidBlock(highBound, bottomBound) || 
+							lvl.GetSolidBlock(highBound, topBound))
 						{
 							pos.x = highBound - (bounds.extents.x+.5f) - .0001f;
 							step.x = 0f;
@@ -368,8 +368,8 @@ public class PickUpScript : MonoBehaviour
 					}
 					else if(step.x < 0)
 					{
-						if(lvl.GetSolidBlock(lowBound, rightBound) || 
-							lvl.GetSolidBlock(lowBound, leftBound))
+						if(lvl.GetSolidBlock(lowBound, bottomBound) || 
+							lvl.GetSolidBlock(lowBound, topBound))
 						{
 							pos.x = lowBound + (bounds.extents.x+.5f) + .0001f;
 							step.x = 0f;
@@ -410,22 +410,22 @@ public class PickUpScript : MonoBehaviour
 			{
 				lowBound = (int)(pos.x-bounds.extents.x+.5f);
 				highBound = (int)(pos.x-bounds.extents.x+increase+.5f);
-				rightBound = (int)(pos.y+step.y-bounds.extents.y+.5f);
-				leftBound = (int)(pos.y+step.y+bounds.extents.y+.5f);
+				bottomBound = (int)(pos.y+step.y-bounds.extents.y+.5f);
+				topBound = (int)(pos.y+step.y+bounds.extents.y+.5f);
 				
 				if(lowBound >= 0 &&
 					highBound < lvl.sizeX && 
-					rightBound >= 0 && 
-					leftBound < lvl.sizeY)
+					bottomBound >= 0 && 
+					topBound < lvl.sizeY)
 				{
 					if(step.y < 0)
 					{
-						if(lvl.GetSolidBlock(lowBound, rightBound) || 
-							lvl.GetSolidBlock(highBound, rightBound) || 
-							((lvl.BlockIsPlatform(lowBound, rightBound) || 
-							 lvl.BlockIsPlatform(highBound, rightBound)) && pos.y-bounds.extents.y > rightBound+.5f))
+						if(lvl.GetSolidBlock(lowBound, bottomBound) || 
+							lvl.GetSolidBlock(highBound, bottomBound) || 
+							((lvl.BlockIsPlatform(lowBound, bottomBound) || 
+							 lvl.BlockIsPlatform(highBound, bottomBound)) && pos.y-bounds.extents.y > bottomBound+.5f))
 						{
-							pos.y = rightBound + (bounds.extents.y+.5f) + .0001f;
+							pos.y = bottomBound + (bounds.extents.y+.5f) + .0001f;
 							step.y = 0f;
 							
 							if(velocity.y < -velocityForBounce)
@@ -448,10 +448,10 @@ public class PickUpScript : MonoBehaviour
 					}
 					else if(step.y > 0)
 					{
-						if(lvl.GetSolidBlock(lowBound, leftBound) || 
-							lvl.GetSolidBlock(highBound, leftBound))
+						if(lvl.GetSolidBlock(lowBound, topBound) || 
+							lvl.GetSolidBlock(highBound, topBound))
 						{
-							pos.y = leftBound - (bounds.extents.y+.5f) - .0001f;
+							pos.y = topBound - (bounds.extents.y+.5f) - .0001f;
 							step.y = 0f;
 							
 							if(velocity.y > velocityForBounce)
