@@ -69,7 +69,7 @@ public static partial class GamePrefabs {
 
 		//one child audio source for each sound that GameHandler.PlayClip reaches: child (int)clip - 2
 		foreach (Clip clip in Enum.GetValues(typeof(Clip))) {
-			if ((int)clip >= 2)
+			if (clip >= Clip.HIT1)
 				Prefab(clip.ToString(), gameHandler).AddComponent<AudioSource>();
 		}
 
