@@ -85,14 +85,14 @@ public class MenuScript : MonoBehaviour
 
             if (this.menu[num].mb[i].fades)
             {
-                MenuFadeScript component = ((GameObject)UnityEngine.Object.Instantiate(this.screenFadeObjectPrefab)).GetComponent<MenuFadeScript>();
-                component.fadeOut = true;
-                component.alphaFadeValue = 1f;
-                ArrayUtilities.AddToGameObjectArray(component.gameObject, ref this.fades);
+                MenuFadeScript fade = ((GameObject)UnityEngine.Object.Instantiate(this.screenFadeObjectPrefab)).GetComponent<MenuFadeScript>();
+                fade.fadeOut = true;
+                fade.alphaFadeValue = 1f;
+                ArrayUtilities.AddToGameObjectArray(fade.gameObject, ref this.fades);
 
                 if (this.menu[num].mb[i].activateAfter > 0f)
                 {
-                    base.StartCoroutine(this.CreateFadeOut(this.menu[num].mb[i].activateAfter - component.fadeTime));
+                    base.StartCoroutine(this.CreateFadeOut(this.menu[num].mb[i].activateAfter - fade.fadeTime));
                 }
             }
 
@@ -137,10 +137,10 @@ public class MenuScript : MonoBehaviour
     private IEnumerator CreateFadeOut(float after)
     {
         yield return new WaitForSeconds(after);
-        MenuFadeScript component = ((GameObject)UnityEngine.Object.Instantiate(this.screenFadeObjectPrefab)).GetComponent<MenuFadeScript>();
-        component.fadeOut = false;
-        component.alphaFadeValue = 0f;
-        ArrayUtilities.AddToGameObjectArray(component.gameObject, ref this.fades);
+        MenuFadeScript fade = ((GameObject)UnityEngine.Object.Instantiate(this.screenFadeObjectPrefab)).GetComponent<MenuFadeScript>();
+        fade.fadeOut = false;
+        fade.alphaFadeValue = 0f;
+        ArrayUtilities.AddToGameObjectArray(fade.gameObject, ref this.fades);
     }
 
     private void OnGUI()

@@ -27,10 +27,10 @@ public class PauseScript : MonoBehaviour
             {
                 if (Controls.GetNewButton(i, Button.pause) || Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.F1))
                 {
-                    PauseMenuScript component = ((GameObject)Object.Instantiate(this.pauseMenuPrefab)).GetComponent<PauseMenuScript>();
-                    if (component)
+                    PauseMenuScript pauseMenu = ((GameObject)Object.Instantiate(this.pauseMenuPrefab)).GetComponent<PauseMenuScript>();
+                    if (pauseMenu)
                     {
-                        component.Activate(this, false);
+                        pauseMenu.Activate(this, false);
                     }
                     this.StartPause();
                     return;
@@ -51,14 +51,14 @@ public class PauseScript : MonoBehaviour
         {
             if (this.gameHandler.GetPlayer(i))
             {
-                ControlScript component = this.gameHandler.GetPlayer(i).GetComponent<ControlScript>();
+                ControlScript control = this.gameHandler.GetPlayer(i).GetComponent<ControlScript>();
 
-                if (component.IsInputClosed())
+                if (control.IsInputClosed())
                 {
                     this.playerInputsClosed[i] = true;
                 }
 
-                component.CloseInput();
+                control.CloseInput();
             }
         }
     }
